@@ -1,0 +1,20 @@
+/// <summary>
+/// Summary description for exportacion
+/// </summary>
+/// 
+[System.Serializable]
+public class exportacion
+{
+    public int id { get; set; }
+    public string fechaHora { get; set; }
+    public string fechaDesde { get; set; }
+    public string fechaHasta { get; set; }
+    public login login { get; set; }
+    public estadoTransaccion estadoTransaccion { get; set; }
+    public entidad entidad { get; set; }
+    public medico medicoEfector { get; set; }
+    public obraSocial obraSocial { get; set; }
+    public int cantidadOrdenes { get; set; }
+    public long ordenDesde { get; set; }
+    public long ordenHasta { get; set; }
+}

@@ -1,0 +1,14 @@
+using System.Collections.Generic;
+
+/// <summary>
+/// Summary description for medicosList
+/// </summary>
+/// 
+
+[System.Serializable]
+public class medicosList : List<medico>
+{
+    public medicosList()
+    {
+    }
+}

@@ -1,0 +1,14 @@
+using System.Collections.Generic;
+
+/// <summary>
+/// Summary description for ordenResultItemList
+/// </summary>
+/// 
+
+[System.Serializable]
+public class ordenResultItemList : List<ordenResultItem>
+{
+	public ordenResultItemList()
+	{
+	}
+}

@@ -1,0 +1,13 @@
+using System.Collections.Generic;
+
+/// <summary>
+/// Summary description for prestacionesList
+/// </summary>
+/// 
+[System.Serializable]
+public class prestacionesList : List<prestacion>
+{
+	public prestacionesList()
+	{
+	}
+}
