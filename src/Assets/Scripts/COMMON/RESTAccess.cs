@@ -38,7 +38,7 @@ public class RESTAccess : MonoBehaviour
     // *****
     // POST
     // *****
-    public WWW POST(string resource, string jsonString, Action<string> onComplete, Action<string> onError)
+    public WWW POST(string resource, string jsonString, Action<string> onComplete, Action<string> onError = null)
     {
         string url = WebServiceURL + resource;
         UTF8Encoding encoding = new UTF8Encoding();

@@ -24,8 +24,8 @@ public class VisualizarOrden : MonoBehaviour, IClearMemory
     public Button btnGrabarYSalir;
     public Button[] btnDocumentos;
 
-    public Color colorSelected;
-    public Color colorUnSelected;
+    public UnityEngine.Color colorSelected;
+    public UnityEngine.Color colorUnSelected;
 
     public Toggle chkExportacion;
 
