@@ -1,30 +1,57 @@
 using System;
 using System.IO;
-using UnityEngine;
+using System.Net;
+using System.Net.Sockets;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-/// <summary>Runs typed commands through MainScreen's builder and command reader, as MainScreen.exe does, and returns what they print.</summary>
+/// <summary>Runs typed commands through MainScreen's builder and command reader, as MainScreen.exe does, against the Rio4WCF replacement started in-process with fresh data; returns what they print.</summary>
 public static class Pantalla
 {
+    public static readonly string Root = FindRoot(AppDomain.CurrentDomain.BaseDirectory);
     public static string Folder;
 
-    public static string Run(string commands, string url = null)
+    public static string Run(string commands)
     {
         Folder = Path.Combine(Path.GetTempPath(), "rio4-" + Guid.NewGuid().ToString("N"));
+        Environment.SetEnvironmentVariable("LCPRINTER_SPOOL", Path.Combine(Folder, "spool"));
+        string print = Path.Combine(Root, "stubs", "print");
+        if (!Environment.GetEnvironmentVariable("PATH").StartsWith(print))
+            Environment.SetEnvironmentVariable("PATH", print + ":" + Environment.GetEnvironmentVariable("PATH"));
+        var listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+        listener.Stop();
+        var servidor = new Rio4WCF.Servidor("http://localhost:" + port + "/Rio4WCF/", Path.Combine(Root, "stubs", "Rio4WCF", "datos.json"));
+        servidor.Start();
         var output = new StringWriter();
         var console = Console.Out;
         Console.SetOut(output);
         try
         {
-            MainScreenBuilder.Build(url, Folder);
+            MainScreenBuilder.Build("http://localhost:" + port + "/Rio4WCF", Folder);
             CommandReader.Run(new StringReader(commands));
         }
         finally
         {
             Console.SetOut(console);
+            servidor.Stop();
         }
         return output.ToString();
+    }
+
+    /// <summary>The lines that show prints for the object named name (its first one).</summary>
+    public static string Line(string output, string name)
+    {
+        foreach (var line in output.Split('\n'))
+            if (line.TrimStart().StartsWith(name + " ") || line.Trim() == name) return line.Trim();
+        return null;
+    }
+
+    static string FindRoot(string folder)
+    {
+        while (!File.Exists(Path.Combine(folder, "Rio4.sln"))) folder = Path.GetDirectoryName(folder.TrimEnd('/'));
+        return folder;
     }
 }

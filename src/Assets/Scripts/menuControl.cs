@@ -80,7 +80,7 @@ public class menuControl : MonoBehaviour
         string _permission = "";
 
         //[Autorizacion] de acceso a cada menu
-        if (_auth.isSupervisor()) _permission = "mnuAuditoria";
+        if (_auth.isSupervisor()) _permission = "mnuFull";
         if (_auth.isColegio()) _permission = "mnuColegio";
         if (_auth.isEntidad()) _permission = "mnuFull";
         if (_auth.isMedico()) _permission = "mnuAuditoria";
