@@ -231,6 +231,7 @@ public static class MainScreenBuilder
         var go = new GameObject(name, parent.transform);
         if (type == null) return go;
         var component = go.AddComponent(type);
+        if (component is Text label && name.StartsWith("lbl")) label.text = name.Substring(3);
         if (component is Dropdown dropdown) dropdown.captionText = new GameObject("Label", go.transform).AddComponent<Text>();
         if (component is UIDropDownSearch search)
         {

@@ -266,8 +266,7 @@ public class IngresoOrden3 : MonoBehaviour, IClearMemory
             var aux = resultado.FirstOrDefault(x => x.prestacion.codigoPrestacion == item.prestacion.codigoPrestacion);
             if (aux == null)
             {
-                item.cantidad = 1;
-                resultado.Add(item);
+                resultado.Add(new ordenResultItem { nroItem = item.nroItem, prestacion = item.prestacion, cantidad = 1, arancel = item.arancel });
             }
             else
             {
