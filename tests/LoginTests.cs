@@ -50,12 +50,14 @@ public class LoginTests
     [Fact]
     public void LogoutClearsTheFormAndTheNextRoleSeesOnlyItsMenu()
     {
-        string output = Pantalla.Run(Entidad + "menu logout\nshow\ntype Authentication.txtUsuario colegio\ntype Authentication.txtContraseña colegio1\nclick Authentication.btnIngresar_click\nwait\nshow");
+        string output = Pantalla.Run(Entidad + "menu ordenDeConsulta\nwait\nmenu logout\nshow\ntype Authentication.txtUsuario colegio\ntype Authentication.txtContraseña colegio1\nclick Authentication.btnIngresar_click\nwait\nshow\nmenu auditoria\nwait\nshow MainScreen/MainArea");
         string[] shows = output.Split(new[] { "> show" }, System.StringSplitOptions.None);
         Assert.Contains("txtUsuario [] (focused)", shows[1]);
         Assert.Contains("txtContraseña []", shows[1]);
         Assert.Null(Pantalla.Line(shows[1], "menuPanel"));
         Assert.NotNull(Pantalla.Line(shows[2], "mnuColegio"));
         Assert.Null(Pantalla.Line(shows[2], "mnuFull"));
+        Assert.DoesNotContain("exception", output);
+        Assert.NotNull(Pantalla.Line(shows[3], "Auditoria"));
     }
 }

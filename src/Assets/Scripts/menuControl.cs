@@ -108,6 +108,7 @@ public class menuControl : MonoBehaviour
                 pnlExportacion_click();
                 break;
             case "logout":
+                _lastSelectedOption = "";
                 hideAll();
                 _auth.Logout();
                 break;
