@@ -154,6 +154,7 @@ public static class MainScreenBuilder
         foreach (var search in new[] { auditoria.uiddObraSocial, exportacionNew.uiddObraSocial }) search.serviceURI = "/ObrasSociales";
 
         var visualizarOrden = mainScreen.GetComponent<VisualizarOrden>();
+        visualizarOrden.txtZoom.text = "100%";
         visualizarOrden.cboEstado.onValueChanged.AddListener(visualizarOrden.cboEstadosChange);
         visualizarOrden.pnlActual.transform.Find("cboDocumentos").GetComponent<Dropdown>().onValueChanged.AddListener(visualizarOrden.cboDocumentosChange);
         visualizarOrden.chkExportacion.onValueChanged.AddListener(on => visualizarOrden.onChkExportada());

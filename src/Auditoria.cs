@@ -295,7 +295,7 @@ public class Auditoria : MonoBehaviour, IClearMemory
         RectTransform rct = row.GetComponent<RectTransform>();
         rct.anchoredPosition = new Vector2(0f, -60 * i);
         rct.offsetMax = new Vector2(0, rct.offsetMax.y);
-        string fecha = ordenResult.fecha.Substring(6, 2) + "/" + ordenResult.fecha.Substring(4, 2) + "/" + ordenResult.fecha.Substring(0, 2) +
+        string fecha = ordenResult.fecha.Substring(6, 2) + "/" + ordenResult.fecha.Substring(4, 2) + "/" + ordenResult.fecha.Substring(2, 2) +
                        " " + ordenResult.hora.Substring(0, 2) + ":" + ordenResult.hora.Substring(2, 2);
         rct.Find("FechaHora").GetComponent<Text>().text = fecha;
         rct.Find("NroAutorizacion").GetComponent<Text>().text = ordenResult.nroAutorizacionInterno;

@@ -49,6 +49,11 @@ public static class Pantalla
         return null;
     }
 
+    public static int Count(string text, string part)
+    {
+        return (text.Replace("\r", "").Length - text.Replace("\r", "").Replace(part, "").Length) / part.Length;
+    }
+
     static string FindRoot(string folder)
     {
         while (!File.Exists(Path.Combine(folder, "Rio4.sln"))) folder = Path.GetDirectoryName(folder.TrimEnd('/'));
