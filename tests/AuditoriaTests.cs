@@ -4,16 +4,12 @@ using Xunit;
 
 public class AuditoriaTests
 {
-    static string Login(string usuario, string password)
-    {
-        return "type Authentication.txtUsuario " + usuario + "\ntype Authentication.txtContraseña " + password + "\nclick Authentication.btnIngresar_click\nwait\nmenu auditoria\nwait\n";
-    }
+
+    static string Login(string usuario, string password) { return Pantalla.Login(usuario, password) + "menu auditoria\nwait\n"; }
 
     static readonly string Colegio = Login("colegio", "colegio1");
     static readonly string Entidad = Login("clinica", "clinica1");
     const string Buscar = "click Auditoria.btnBuscar_click\nwait\n";
-
-    static string[] Shows(string output) { return output.Replace("\r", "").Split(new[] { "> show" }, System.StringSplitOptions.None); }
 
     [Fact]
     public void FilteredSearchPagesThroughTheOrders()
@@ -21,7 +17,7 @@ public class AuditoriaTests
         string output = Pantalla.Run(Colegio + "type Auditoria.uiddEntidad sur\nwait\npress Auditoria.uiddEntidad/ScrollView/Viewport/Content/#0\n"
             + "type Auditoria.txtFechaDesde 01112026\ntype Auditoria.txtFechaHasta 31/12/2026\n" + Buscar + "show Auditoria.pnlContainer\nclick Auditoria.btnSiguiente_click\nwait\nshow Auditoria.pnlActual\n"
             + "click Auditoria.btnAtras_click\nwait\npick Auditoria.cboEstado 5\ntype Auditoria.uiddObraSocial ospe\nwait\npress Auditoria.uiddObraSocial/ScrollView/Viewport/Content/#0\n" + Buscar + "show Auditoria.pnlContainer");
-        string[] shows = Shows(output);
+        string[] shows = Pantalla.Shows(output);
         Assert.Equal(10, Pantalla.Count(shows[1], "row(Clone)"));
         Assert.Contains("FechaHora \"03/11/26 09:15\"\n    NroAutorizacion \"100001\"\n    MedicoEfector \"Perez, Juan\"\n    ObraSocial \"OSDE\"\n    Estado \"AUDITADA\" (#00AA50)", shows[1]);
         Assert.Contains("Estado \"REVISAR OBSERVACIONES\" (red)", shows[1]);
@@ -38,7 +34,7 @@ public class AuditoriaTests
             + "press Auditoria.pnlContainer/#0/FilaSelected/Edit\nwait\nclick VisualizarOrden.btnInfo\nshow VisualizarOrden.pnlActual\n"
             + "click VisualizarOrden.btnDorso\nclick VisualizarOrden.btnZoomMas\nclick VisualizarOrden.btnHistoria\nshow VisualizarOrden.pnlActual\nclick VisualizarOrden.btnImprimir\n"
             + "click VisualizarOrden.btnReimprimirOriginal\nshow MainScreen/MainArea\nclick IngresoOrden3.NuevaOrden_click\nclick VisualizarOrden.btnBack\nshow MainScreen/MainArea");
-        string[] shows = Shows(output);
+        string[] shows = Pantalla.Shows(output);
         foreach (var expected in new[] { "_imageFrente image 400x250", "txtAfiliado1 \"Garcia, Ana\"", "txtMedico2 \"12345     CLINICA MEDICA\"", "txtEntidad2 \"30-70000001-5\"",
             "txtNroOrden [100006]", "Codigo \"170101\"", "cboDocumentos {*Documento 1}", "cboEstado {*PENDIENTE CON IMAGEN | AUDITADA | REVISAR OBSERVACIONES}" })
             Assert.Contains(expected, shows[1]);
@@ -57,7 +53,7 @@ public class AuditoriaTests
     {
         string output = Pantalla.Run(Colegio + "pick Auditoria.cboEstado 2\n" + Buscar + "click Auditoria.btnSeleccionarOrden_click 0\nwait\npick VisualizarOrden.cboEstado 1\nclick VisualizarOrden.btnGrabar\nwait\n"
             + "show Auditoria.pnlContainer/#0\nclick Auditoria.btnSeleccionarOrden_click 0\nwait\nclick VisualizarOrden.btnHistoria\nshow VisualizarOrden.pnlHistoria");
-        string[] shows = Shows(output);
+        string[] shows = Pantalla.Shows(output);
         Assert.Contains("\"idEstado\":3", output);
         Assert.Contains("Estado \"AUDITADA\" (#00AA50)", shows[1]);
         Assert.Contains("Descripcion \"COLEGIO MEDICO\"\n      Estado \"AUDITADA\"", shows[2]);
@@ -82,7 +78,7 @@ public class AuditoriaTests
         string output = Pantalla.Run(Colegio + "pick Auditoria.cboEstado 2\n" + Buscar + "click Auditoria.btnSeleccionarOrden_click 0\nwait\npick VisualizarOrden.cboEstado 2\n"
             + "type VisualizarOrden.pnlActual/txtObservaciones Falta el sello\nclick VisualizarOrden.btnGrabar\nwait\npick Auditoria.cboEstado 7\n" + Buscar
             + "show Auditoria.pnlContainer\nclick Auditoria.btnSeleccionarOrden_click 0\nwait\nshow VisualizarOrden.pnlActual");
-        string[] shows = Shows(output);
+        string[] shows = Pantalla.Shows(output);
         Assert.Equal(new[] { "100005", "100009" }, System.Text.RegularExpressions.Regex.Matches(shows[1], "NroAutorizacion \"(\\d+)\"").Cast<System.Text.RegularExpressions.Match>().Select(m => m.Groups[1].Value));
         Assert.Contains("txtObservaciones [Falta el sello]", shows[2]);
         Assert.Contains("*REVISAR OBSERVACIONES}", shows[2]);
@@ -94,7 +90,7 @@ public class AuditoriaTests
         string output = Pantalla.Run(Colegio + "pick Auditoria.cboEstado 5\n" + Buscar + "click Auditoria.btnSeleccionarOrden_click 1\nwait\ntoggle VisualizarOrden.chkExportacion on\nshow VisualizarOrden.chkExportacion\n"
             + "click VisualizarOrden.btnBack\nclick Auditoria.btnSeleccionarOrden_click 0\nwait\nshow VisualizarOrden.chkExportacion\ntoggle VisualizarOrden.chkExportacion off\nclick VisualizarOrden.btnGrabar\nwait\n"
             + "click Auditoria.btnSeleccionarOrden_click 0\nwait\nshow VisualizarOrden.chkExportacion");
-        string[] shows = Shows(output);
+        string[] shows = Pantalla.Shows(output);
         Assert.Contains("chkExportacion [ ]", shows[1]);
         Assert.Contains("chkExportacion [x]", shows[2]);
         Assert.Contains("\"exportada\":false", output);
@@ -106,7 +102,7 @@ public class AuditoriaTests
     {
         string output = Pantalla.Run(Entidad + "pick Auditoria.cboEstado 2\n" + Buscar + "click Auditoria.btnSeleccionarOrden_click 0\nwait\npick VisualizarOrden.cboEstado 1\nclick VisualizarOrden.btnGrabar\nwait\n"
             + "show Auditoria.pnlContainer/#0\ntype Auditoria.txtFechaHasta 32132026\nclick Auditoria.btnBuscar_click\nshow Auditoria.pnlActual");
-        string[] shows = Shows(output);
+        string[] shows = Pantalla.Shows(output);
         Assert.Contains("Estado \"ANULADA\" (red)", shows[1]);
         Assert.Contains("lblFechaHasta \"FechaHasta\" (red)", shows[2]);
         Assert.Contains("uiddEntidad\n    InputField [Clinica del Sur] (not interactable)", shows[2]);

@@ -5,15 +5,9 @@ using Xunit;
 
 public class ExportacionTests
 {
-    static string Login(string usuario, string password)
-    {
-        return "type Authentication.txtUsuario " + usuario + "\ntype Authentication.txtContraseña " + password + "\nclick Authentication.btnIngresar_click\nwait\n";
-    }
 
-    static readonly string Colegio = Login("colegio", "colegio1") + "menu exportacion\nwait\n";
+    static readonly string Colegio = Pantalla.Login("colegio", "colegio1") + "menu exportacion\nwait\n";
     const string Buscar = "click ExportacionNew.btnBuscar_click\nwait\n";
-
-    static string[] Shows(string output) { return output.Replace("\r", "").Split(new[] { "> show" }, StringSplitOptions.None); }
 
     static string Desktop(string name) { return Path.Combine(Pantalla.Folder, "Desktop", "\\" + name); }
 
@@ -22,7 +16,7 @@ public class ExportacionTests
     {
         string output = Pantalla.Run(Colegio + Buscar + "show ExportacionNew.pnlDatosExportacion\nclick ExportacionNew.btnExportar_click\nwait\nshow ExportacionNew.pnlFinal\n"
             + "click ExportacionNew.btnCancelarExportacion_click\nwait\n" + Buscar + "show ExportacionNew.pnlActual");
-        string[] shows = Shows(output);
+        string[] shows = Pantalla.Shows(output);
         Assert.Contains("lblObraSocial \"OSDE\"\n      lblCantidad \"2\"\n    prefabResumen(Clone)\n      lblObraSocial \"OSPE\"\n      lblCantidad \"3\"", shows[1]);
         Assert.Contains("txtCantidad \"5\"", shows[1]);
         Assert.Contains("txtUsuario \"Colegio Medico\"", shows[1]);
@@ -40,8 +34,8 @@ public class ExportacionTests
     [Fact]
     public void CsvExportWritesTheHeaderAndOneLinePerOrder()
     {
-        string output = Pantalla.Run(Login("clinica", "clinica1") + "click Exportacion.EnterForm\nwait\nshow Exportacion.pnlActual\npick Exportacion.cboEstado 2\nclick Exportacion.btnBuscar_click\nwait\nshow Exportacion.pnlFin");
-        string[] shows = Shows(output);
+        string output = Pantalla.Run(Pantalla.Login("clinica", "clinica1") + "click Exportacion.EnterForm\nwait\nshow Exportacion.pnlActual\npick Exportacion.cboEstado 2\nclick Exportacion.btnBuscar_click\nwait\nshow Exportacion.pnlFin");
+        string[] shows = Pantalla.Shows(output);
         Assert.Contains("cboMedico {*TODOS | Perez, Juan | Gomez, Maria}", shows[1]);
         Assert.Contains("cboEntidad {TODAS | *Clinica del Sur | Sanatorio Norte} (not interactable)", shows[1]);
         string name = shows[2].Substring(shows[2].IndexOf("El nombre es: ") + 14).Split('"')[0];
@@ -73,7 +67,7 @@ public class ExportacionTests
     public void ExportFilters(string filter, string resumen)
     {
         string output = Pantalla.Run(Colegio + filter + Buscar + "show ExportacionNew.pnlContainerResumen");
-        var rows = System.Text.RegularExpressions.Regex.Matches(Shows(output).Last(), "lblObraSocial \"(\\w+)\"\n\\s+lblCantidad \"(\\d+)\"");
+        var rows = System.Text.RegularExpressions.Regex.Matches(Pantalla.Shows(output).Last(), "lblObraSocial \"(\\w+)\"\n\\s+lblCantidad \"(\\d+)\"");
         Assert.Equal(resumen, string.Join(" ", rows.Cast<System.Text.RegularExpressions.Match>().Select(m => m.Groups[1].Value + "=" + m.Groups[2].Value)));
     }
 
@@ -83,6 +77,6 @@ public class ExportacionTests
         string output = Pantalla.Run(Colegio + "type ExportacionNew.txtFechaHasta 2026-12-01\n" + Buscar + "show ExportacionNew.pnlActual");
         Assert.Contains("lblFechaHasta \"FechaHasta\" (red)", output);
         Assert.DoesNotContain("OrdenesExportResumen", output);
-        Assert.Null(Pantalla.Line(Shows(output).Last(), "pnlDatosExportacion"));
+        Assert.Null(Pantalla.Line(Pantalla.Shows(output).Last(), "pnlDatosExportacion"));
     }
 }

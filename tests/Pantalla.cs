@@ -49,6 +49,15 @@ public static class Pantalla
         return null;
     }
 
+    /// <summary>The commands of a login.</summary>
+    public static string Login(string usuario, string password)
+    {
+        return "type Authentication.txtUsuario " + usuario + "\ntype Authentication.txtContraseña " + password + "\nclick Authentication.btnIngresar_click\nwait\n";
+    }
+
+    /// <summary>The output split at each show: [0] before the first one.</summary>
+    public static string[] Shows(string output) { return output.Replace("\r", "").Split(new[] { "> show" }, StringSplitOptions.None); }
+
     public static int Count(string text, string part)
     {
         return (text.Replace("\r", "").Length - text.Replace("\r", "").Replace(part, "").Length) / part.Length;
