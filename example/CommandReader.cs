@@ -20,6 +20,7 @@ public static class CommandReader
             if (line == "" || line.StartsWith("#")) continue;
             Console.WriteLine("> " + line);
             try { Execute(line); }
+            catch (CommandError e) { Console.WriteLine("error: " + e.Message); }
             catch (Exception e) { Player.Report(e); }
             Player.Frame();
         }
@@ -52,7 +53,7 @@ public static class CommandReader
     static void Click(string target, string argument)
     {
         var script = FindScript(target.Split('.')[0]);
-        var method = script.GetType().GetMethod(target.Split('.')[1]);
+        var method = script.GetType().GetMethod(target.Split('.')[1]) ?? throw new CommandError("no method " + target);
         var parameters = method.GetParameters();
         var arguments = parameters.Select(p => Convert.ChangeType(argument, p.ParameterType)).ToArray();
         try { method.Invoke(script, arguments); }
@@ -61,7 +62,7 @@ public static class CommandReader
 
     static void Menu(string option)
     {
-        var button = GameObject.Find("MainScreen/MainArea/menuPanel").transform.Children()
+        var button = Resolve("MainScreen/MainArea/menuPanel").transform.Children()
             .Select(menu => menu.Find(option)).FirstOrDefault(b => b != null && b.gameObject.activeInHierarchy);
         if (button == null) { Console.WriteLine("error: no menu option " + option + " on screen"); return; }
         EventSystem.current.SetSelectedGameObject(button.gameObject);
@@ -108,7 +109,7 @@ public static class CommandReader
     static Component FindScript(string name)
     {
         return Player.Roots.SelectMany(Subtree).SelectMany(g => g.GetComponents<Component>())
-            .FirstOrDefault(c => c.GetType().Name == name) ?? throw new ArgumentException("no script " + name);
+            .FirstOrDefault(c => c.GetType().Name == name) ?? throw new CommandError("no script " + name);
     }
 
     /// <summary>PATH: Script.field, then /child or /#N; or an absolute object path.</summary>
@@ -128,7 +129,7 @@ public static class CommandReader
             if (current == null) break;
             current = part.StartsWith("#") ? current.transform.GetChild(int.Parse(part.Substring(1))).gameObject : current.transform.Find(part)?.gameObject;
         }
-        return current ?? throw new ArgumentException("no object at " + path);
+        return current ?? throw new CommandError("no object at " + path);
     }
 
     static System.Collections.Generic.IEnumerable<GameObject> Subtree(GameObject go)
@@ -171,5 +172,11 @@ public static class CommandReader
             if (c is Selectable sel && (!sel.interactable || !sel.enabled)) s.Append(" (not interactable)");
         }
         return s.ToString();
+    }
+
+    /// <summary>A command that names what is not there.</summary>
+    class CommandError : Exception
+    {
+        public CommandError(string message) : base(message) { }
     }
 }
