@@ -18,7 +18,6 @@ namespace UnityEngine
             var map = new Dictionary<Object, Object>();
             GameObject copy = source.Copy(map, null);
             copy.name = source.name + "(Clone)";
-            foreach (var component in map.Values.OfType<Component>()) component.Remap(map);
             return (T)map[original];
         }
 
@@ -129,14 +128,6 @@ namespace UnityEngine
         /// <summary>A copy for Instantiate: same values, its own events (listeners the code adds stay on their object).</summary>
         internal virtual Component Clone() { return (Component)MemberwiseClone(); }
 
-        internal void Remap(Dictionary<Object, Object> map)
-        {
-            for (var type = GetType(); type != typeof(Object); type = type.BaseType)
-                foreach (var field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                    if (typeof(Object).IsAssignableFrom(field.FieldType) && field.Name != "<gameObject>k__BackingField"
-                        && field.GetValue(this) is Object value && map.TryGetValue(value, out var copy))
-                        field.SetValue(this, copy);
-        }
     }
 
     public class Transform : Component
@@ -192,7 +183,6 @@ namespace UnityEngine
 
     public class Coroutine
     {
-        internal MonoBehaviour owner;
         internal Stack<IEnumerator> routines = new Stack<IEnumerator>();
         internal object waitingOn;
         internal bool done;
@@ -204,7 +194,7 @@ namespace UnityEngine
 
         public Coroutine StartCoroutine(IEnumerator routine)
         {
-            var coroutine = new Coroutine { owner = this };
+            var coroutine = new Coroutine();
             coroutine.routines.Push(routine);
             Player.coroutines.Add(coroutine);
             Player.Step(coroutine);
@@ -233,12 +223,11 @@ namespace UnityEngine
         internal static readonly List<Object> destroyQueue = new List<Object>();
         public const float FrameSeconds = 0.02f;
         public static float time { get; private set; }
-        public static int frameCount { get; private set; }
 
         /// <summary>Empties the scene (a new start of the player).</summary>
         public static void Reset()
         {
-            roots.Clear(); coroutines.Clear(); destroyQueue.Clear(); time = 0; frameCount = 0;
+            roots.Clear(); coroutines.Clear(); destroyQueue.Clear(); time = 0;
             Input.Hold();
             EventSystems.EventSystem.current = null;
         }
@@ -263,7 +252,6 @@ namespace UnityEngine
             destroyQueue.Clear();
             Input.EndFrame();
             time += FrameSeconds;
-            frameCount++;
         }
 
         static bool Ready(Coroutine c)

@@ -166,8 +166,7 @@ namespace UnityEngine
     public class Sprite : Object
     {
         public Texture2D texture { get; private set; }
-        public Rect rect { get; private set; }
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) { return new Sprite { texture = texture, rect = rect }; }
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) { return new Sprite { texture = texture }; }
     }
 
     public class WaitForSeconds
@@ -182,6 +181,7 @@ namespace UnityEngine
         static int inFlight;
         internal static int InFlight => inFlight;
         volatile bool _isDone;
+        readonly string url;
 
         public WWW(string url) : this(url, null, null) { }
 
@@ -192,7 +192,6 @@ namespace UnityEngine
             ThreadPool.QueueUserWorkItem(_ => Run(postData, headers));
         }
 
-        public string url { get; }
         public bool isDone => _isDone;
         public byte[] bytes { get; private set; } = new byte[0];
         public string error { get; private set; }
