@@ -39,7 +39,7 @@ public static class MainScreenBuilder
     static readonly Dictionary<string, string> Children = new Dictionary<string, string>
     {
         ["IngresoOrden.pnlIdentificacionTipoNroDocumento"] = "txtCSC:InputField lblCsc:Text",
-        ["IngresoOrden.pnlIdentificacionCredencial"] = "txtCSC2:InputField",
+        ["IngresoOrden.pnlIdentificacionCredencial"] = "txtCSC2:InputField lblCsc:Text",
         ["IngresoOrden2.row"] = "Descripcion:Text Precio:Text Cantidad:InputField FilaSelected/Remove:Button",
         ["IngresoOrden2.rowDialog"] = "Codigo:Text Descripcion:Text FilaSelected/Select:Button",
         ["Auditoria.pnlActual"] = "txtPaginaActual:InputField",

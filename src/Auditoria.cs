@@ -18,6 +18,7 @@ public class Auditoria : MonoBehaviour, IClearMemory
     private Authentication _auth = null;
     private int _index;
     private int _paginaActual = 1;
+    private bool _paginando = false;
     //************************************************************************************************************************
     public InputField txtFechaDesde;
     public InputField txtFechaHasta;
@@ -77,6 +78,7 @@ public class Auditoria : MonoBehaviour, IClearMemory
         {
             _paginaActual += 1;
             pnlActual.transform.Find("txtPaginaActual").GetComponent<InputField>().text = _paginaActual.ToString();
+            _paginando = true;
             btnBuscar_click();
         }
     }
@@ -87,12 +89,17 @@ public class Auditoria : MonoBehaviour, IClearMemory
         {
             if (_paginaActual > 1) _paginaActual -= 1; else _paginaActual = 1;
             pnlActual.transform.Find("txtPaginaActual").GetComponent<InputField>().text = _paginaActual.ToString();
+            _paginando = true;
             btnBuscar_click();
         }
     }
 
     public void btnBuscar_click()
     {
+        // Una busqueda nueva (no un cambio de pagina) empieza en la primera pagina
+        if (!_paginando) _paginaActual = 1;
+        _paginando = false;
+        pnlActual.transform.Find("txtPaginaActual").GetComponent<InputField>().text = _paginaActual.ToString();
         if (validateFields())
         {
             pnlActual.transform.Find("txtPaginaActual").GetComponent<InputField>().enabled = true;
@@ -152,7 +159,7 @@ public class Auditoria : MonoBehaviour, IClearMemory
                     search.idEstadoTransaccion = 4;  //RECHAZADA
                     break;
                 default:
-                    search.idEstadoTransaccion = _estadoTransaccionesListResult.estadoTransacciones[cboEstado.value - 2].id;
+                    search.idEstadoTransaccion = _estadoTransaccionesListResult.estadoTransacciones.Find(e => e.descripcionEstadoTransaccion == cboEstado.options[cboEstado.value].text).id;
                     break;
             }
             if (uiddMedico.getId() != -1)

@@ -16,7 +16,7 @@ public class AuditoriaTests
     {
         string output = Pantalla.Run(Colegio + "type Auditoria.uiddEntidad sur\nwait\npress Auditoria.uiddEntidad/ScrollView/Viewport/Content/#0\n"
             + "type Auditoria.txtFechaDesde 01112026\ntype Auditoria.txtFechaHasta 31/12/2026\n" + Buscar + "show Auditoria.pnlContainer\nclick Auditoria.btnSiguiente_click\nwait\nshow Auditoria.pnlActual\n"
-            + "click Auditoria.btnAtras_click\nwait\npick Auditoria.cboEstado 5\ntype Auditoria.uiddObraSocial ospe\nwait\npress Auditoria.uiddObraSocial/ScrollView/Viewport/Content/#0\n" + Buscar + "show Auditoria.pnlContainer");
+            + "click Auditoria.btnAtras_click\nwait\nclick Auditoria.btnSiguiente_click\nwait\npick Auditoria.cboEstado 5\ntype Auditoria.uiddObraSocial ospe\nwait\npress Auditoria.uiddObraSocial/ScrollView/Viewport/Content/#0\n" + Buscar + "show Auditoria.pnlContainer");
         string[] shows = Pantalla.Shows(output);
         Assert.Equal(10, Pantalla.Count(shows[1], "row(Clone)"));
         Assert.Contains("FechaHora \"03/11/26 09:15\"\n    NroAutorizacion \"100001\"\n    MedicoEfector \"Perez, Juan\"\n    ObraSocial \"OSDE\"\n    Estado \"AUDITADA\" (#00AA50)", shows[1]);
@@ -49,6 +49,17 @@ public class AuditoriaTests
     }
 
     [Fact]
+    public void ScannedImagesThatCannotBeFetchedShowTheNoImagePicture()
+    {
+        string output = Pantalla.Run(Colegio + "type Auditoria.txtNroOrdenDesde 100011\ntype Auditoria.txtNroOrdenHasta 100011\n" + Buscar
+            + "click Auditoria.btnSeleccionarOrden_click 0\nwait\nshow VisualizarOrden._content\nclick VisualizarOrden.btnDorso\nshow VisualizarOrden._content");
+        string[] shows = Pantalla.Shows(output);
+        Assert.Contains("_imageFrente image 100x100", shows[1]);
+        Assert.Contains("_imageDorso image 100x100", shows[2]);
+        Assert.DoesNotContain("exception:", output);
+    }
+
+    [Fact]
     public void SavingAnEstadoRecordsItsAuditoriaRow()
     {
         string output = Pantalla.Run(Colegio + "pick Auditoria.cboEstado 2\n" + Buscar + "click Auditoria.btnSeleccionarOrden_click 0\nwait\npick VisualizarOrden.cboEstado 1\nclick VisualizarOrden.btnGrabar\nwait\n"
@@ -59,17 +70,21 @@ public class AuditoriaTests
         Assert.Contains("Descripcion \"COLEGIO MEDICO\"\n      Estado \"AUDITADA\"", shows[2]);
     }
 
+    /// <summary>filtro: the search's estado option (1 rechazos, 2 pendiente sin imagen, 5 auditada).</summary>
     [Theory]
-    [InlineData("colegio", "colegio1", 1, "{*PENDIENTE SIN IMAGEN | AUDITADA | REVISAR OBSERVACIONES}")]
-    [InlineData("colegio", "colegio1", 2, "{PENDIENTE SIN IMAGEN | PENDIENTE CON IMAGEN | *AUDITADA | RECHAZADA | REVISAR OBSERVACIONES}")]
-    [InlineData("clinica", "clinica1", 1, "{*PENDIENTE SIN IMAGEN | ANULADA}")]
-    [InlineData("medico", "medico1", 1, "{*PENDIENTE SIN IMAGEN}")]
-    [InlineData("medico", "medico1", 2, "{*AUDITADA}")]
-    public void EstadosEachRoleMayChoose(string usuario, string password, int estado, string options)
+    [InlineData("colegio", "colegio1", 2, "{*PENDIENTE SIN IMAGEN | AUDITADA | REVISAR OBSERVACIONES}")]
+    [InlineData("colegio", "colegio1", 5, "{PENDIENTE SIN IMAGEN | PENDIENTE CON IMAGEN | *AUDITADA | RECHAZADA | REVISAR OBSERVACIONES}")]
+    [InlineData("clinica", "clinica1", 2, "{*PENDIENTE SIN IMAGEN | ANULADA}")]
+    [InlineData("medico", "medico1", 2, "{*PENDIENTE SIN IMAGEN}")]
+    [InlineData("medico", "medico1", 5, "{*AUDITADA}")]
+    [InlineData("medico", "medico1", 1, "{*ANULADA}")]
+    public void EstadosEachRoleMayChoose(string usuario, string password, int filtro, string options)
     {
-        string output = Pantalla.Run(Login(usuario, password) + "pick Auditoria.cboEstado " + (estado == 1 ? 2 : 5) + "\n" + Buscar
-            + "click Auditoria.btnSeleccionarOrden_click 0\nwait\nshow VisualizarOrden.cboEstado");
+        string output = Pantalla.Run(Login(usuario, password) + "pick Auditoria.cboEstado " + filtro + "\n" + Buscar
+            + "click Auditoria.btnSeleccionarOrden_click 0\nwait\nshow VisualizarOrden.cboEstado\nclick VisualizarOrden.btnGrabar\nwait");
         Assert.Contains("cboEstado " + options, output);
+        Assert.Contains("/Auditoria/Add", output);
+        Assert.DoesNotContain("exception:", output);
     }
 
     [Fact]
@@ -85,16 +100,17 @@ public class AuditoriaTests
     }
 
     [Fact]
-    public void OnlyAnExportedOrderCanBeUnmarked()
+    public void TheExportadaMarkIsNeitherSetNorTakenBackByHand()
     {
         string output = Pantalla.Run(Colegio + "pick Auditoria.cboEstado 5\n" + Buscar + "click Auditoria.btnSeleccionarOrden_click 1\nwait\ntoggle VisualizarOrden.chkExportacion on\nshow VisualizarOrden.chkExportacion\n"
-            + "click VisualizarOrden.btnBack\nclick Auditoria.btnSeleccionarOrden_click 0\nwait\nshow VisualizarOrden.chkExportacion\ntoggle VisualizarOrden.chkExportacion off\nclick VisualizarOrden.btnGrabar\nwait\n"
+            + "click VisualizarOrden.btnBack\nclick Auditoria.btnSeleccionarOrden_click 0\nwait\nshow VisualizarOrden.chkExportacion\ntoggle VisualizarOrden.chkExportacion off\nshow VisualizarOrden.chkExportacion\nclick VisualizarOrden.btnGrabar\nwait\n"
             + "click Auditoria.btnSeleccionarOrden_click 0\nwait\nshow VisualizarOrden.chkExportacion");
         string[] shows = Pantalla.Shows(output);
         Assert.Contains("chkExportacion [ ]", shows[1]);
         Assert.Contains("chkExportacion [x]", shows[2]);
-        Assert.Contains("\"exportada\":false", output);
-        Assert.Contains("chkExportacion [ ]", shows[3]);
+        Assert.Contains("chkExportacion [x]", shows[3]);
+        Assert.Contains("\"exportada\":true", output);
+        Assert.Contains("chkExportacion [x]", shows[4]);
     }
 
     [Fact]

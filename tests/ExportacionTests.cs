@@ -15,7 +15,7 @@ public class ExportacionTests
     public void BillingExportWritesOneLinePerOrderAndPrestacionAndMarksThemExported()
     {
         string output = Pantalla.Run(Colegio + Buscar + "show ExportacionNew.pnlDatosExportacion\nclick ExportacionNew.btnExportar_click\nwait\nshow ExportacionNew.pnlFinal\n"
-            + "click ExportacionNew.btnCancelarExportacion_click\nwait\n" + Buscar + "show ExportacionNew.pnlActual");
+            + "click ExportacionNew.btnCancelarExportacion_click\nwait\n" + Buscar + "show ExportacionNew.pnlActual\nclick ExportacionNew.btnExportar_click\nwait");
         string[] shows = Pantalla.Shows(output);
         Assert.Contains("lblObraSocial \"OSDE\"\n      lblCantidad \"2\"\n    prefabResumen(Clone)\n      lblObraSocial \"OSPE\"\n      lblCantidad \"3\"", shows[1]);
         Assert.Contains("txtCantidad \"5\"", shows[1]);
@@ -29,6 +29,25 @@ public class ExportacionTests
         Assert.Contains("txtCantidad \"0\"", shows[3]);
         Assert.Equal(2, Pantalla.Count(shows[3], "prefabExportacion(Clone)"));
         Assert.Contains("txtObraSocial \"N/A\"\n      txtCantidad \"5\"", shows[3]);
+        Assert.Equal(lines, File.ReadAllLines(Desktop(name)));
+    }
+
+    [Fact]
+    public void AfiliadoNameWithACommaOrLongerThanItsFieldKeepsToItsColumns()
+    {
+        string output = Pantalla.Run(Pantalla.Login("clinica", "clinica1") + "menu ordenDeConsulta\nwait\ntype IngresoOrden.txtDocumentoTipoNroDocumento 30111222\nkey Return\nwait\n"
+            + "type IngresoOrden.txtApellidoTipoNroDocumento Garcia de la Torre Paz, Jr\nclick IngresoOrden.btnSiguiente_click\nwait\n"
+            + "type IngresoOrden2.uiddMedicosEfectores gom\nwait\npress IngresoOrden2.uiddMedicosEfectores/ScrollView/Viewport/Content/#0\n"
+            + "click IngresoOrden2.btnAddPrestacion_click\ntype IngresoOrden2.txtCodigoPrestacion 420101\nclick IngresoOrden2.btnBuscarPrestacion_click\nwait\nclick IngresoOrden2.btnSeleccionarPrestacion_click 0\n"
+            + "click IngresoOrden2.btnAutorizar_click\nwait\nclick Exportacion.EnterForm\nwait\npick Exportacion.cboEstado 2\nclick Exportacion.btnBuscar_click\nwait\nshow Exportacion.pnlFin\n"
+            + "menu logout\n" + Colegio + Buscar + "click ExportacionNew.btnExportar_click\nwait");
+        string csv = Pantalla.Shows(output)[1];
+        csv = csv.Substring(csv.IndexOf("El nombre es: ") + 14).Split('"')[0];
+        Assert.Equal("20261117,083000,30-70000001-5,Clinica del Sur,\"Garcia de la Torre Paz, Jr\",Ana,DNI,30111222,OSDE,OSDE 210,100005,0155100005,Gomez,Maria,23456,Perez,Juan,12345,PENDIENTE SIN IMAGEN",
+            File.ReadAllLines(Desktop(csv))[1]);
+        string[] lines = File.ReadAllLines(Desktop("PREAMB0037." + DateTime.Now.ToString("ddMMyy")));
+        Assert.Single(lines.Select(l => l.Length).Distinct());
+        Assert.EndsWith("0030111222Garcia de la Torre Paz, J0023456", lines[3]);
     }
 
     [Fact]

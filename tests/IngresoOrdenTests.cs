@@ -69,11 +69,12 @@ public class IngresoOrdenTests
             + "type IngresoOrden2.pnlContainerPrestaciones/#1/Cantidad 2\nshow IngresoOrden2.pnlActual\nclick IngresoOrden2.btnAutorizar_click\nwait\nshow MainScreen/MainArea/IngresoOrden3");
         string[] shows = output.Split(new[] { "> show" }, System.StringSplitOptions.None);
         Assert.Contains("Descripcion \"420102     CONSULTA ESPECIALISTA\"\n      Precio \"1400.00\"\n      Cantidad [2]", shows[1].Replace("\r", ""));
-        Assert.Contains("txtTotal \"2400.00\"", shows[1]);
+        Assert.Contains("txtTotal \"3800.00\"", shows[1]);
         Assert.Equal(3, Regex(output, "\"idPrestacion\":\\d+").Length);
         Assert.Contains("/Auditoria/Add", output);
         foreach (var expected in new[] { "Afiliado \"Garcia, Ana\"", "ObraSocial \"OSDE - OSDE 210\"", "MedicoEfector \"(23456) Gomez, Maria\"", "MedicoPrescriptor \"NO APLICA\"",
-            "prestaciones2 \"420102     CONSULTA ESPECIALISTA\"", "cantidades2 \"2\"", "aranceles2 \"1400.00\"", "IVA \"EXENTO\"", "codigoBarras texture 300x80", "NroAutorizacionMeldemex \"100017\"" })
+            "prestaciones2 \"420102     CONSULTA ESPECIALISTA\"", "cantidades2 \"2\"", "aranceles2 \"1400.00\"", "IVA \"EXENTO\"", "codigoBarras texture 300x80", "NroAutorizacionMeldemex \"100017\"",
+            "CantidadTotal \"3\"", "ArancelTotal \"3800.00\"" })
             Assert.Contains(expected, shows[2]);
     }
 
@@ -117,12 +118,27 @@ public class IngresoOrdenTests
     public void AfiliadoFormValidation()
     {
         string output = Pantalla.Run(Entidad + "type IngresoOrden.txtDocumentoTipoNroDocumento 40555666\nkey Return\nwait\nclick IngresoOrden.msgBoxCrear_click\n"
-            + "type IngresoOrden.txtVigenciaHastaTipoNroDocumento 01012020\nclick IngresoOrden.btnSiguiente_click\nshow IngresoOrden.pnlActual");
+            + "type IngresoOrden.txtFechaNacimientoTipoNroDocumento 31021990\ntype IngresoOrden.txtVigenciaHastaTipoNroDocumento 01012020\nclick IngresoOrden.btnSiguiente_click\nshow IngresoOrden.pnlActual");
         foreach (var label in new[] { "Apellido", "Nombre", "Credencial", "FechaNacimiento", "VigenciaHasta", "CboObrasSociales", "CboPlanObraSocial" })
             Assert.Contains("lbl" + label + "TipoNroDocumento \"" + label + "TipoNroDocumento\" (red)", output);
         Assert.Contains("lblDocumentoTipoNroDocumento \"DocumentoTipoNroDocumento\"\n", output.Replace("\r", ""));
         Assert.Contains("txtError \"Revise los campos indicados en rojo\"", output);
         Assert.DoesNotContain("/ObraSocial/", output);
+    }
+
+    [Fact]
+    public void CredencialFormChecksItsOwnDatesCscAndObraSocial()
+    {
+        string output = Pantalla.Run(Entidad + "click IngresoOrden.Credencial_click\ntype IngresoOrden.txtCredencialCredencial 61234567801\ntype IngresoOrden.txtNroOrdenCredencial 01\nclick IngresoOrden.BuscarCredencial_click\nwait\n"
+            + "type IngresoOrden.txtFechaNacimientoCredencial 31021983\ntype IngresoOrden.pnlIdentificacionCredencial/txtCSC2 000\nclick IngresoOrden.btnSiguiente_click\nshow IngresoOrden.pnlActual\n"
+            + "type IngresoOrden.txtFechaNacimientoCredencial 15041983\ntype IngresoOrden.uiddObraSocialCredencial osp\nwait\npress IngresoOrden.uiddObraSocialCredencial/ScrollView/Viewport/Content/#0\n"
+            + "type IngresoOrden.uiddPlanCredencial pla\nwait\npress IngresoOrden.uiddPlanCredencial/ScrollView/Viewport/Content/#0\nclick IngresoOrden.btnSiguiente_click\nwait\nshow MainScreen/MainArea");
+        string[] shows = Pantalla.Shows(output);
+        Assert.Contains("lblFechaNacimientoCredencial \"FechaNacimientoCredencial\" (red)", shows[1]);
+        Assert.Contains("txtCSC2 [000]\n    lblCsc \"Csc\" (red)", shows[1]);
+        Assert.Contains("txtError \"Revise los campos indicados en rojo\"", shows[1]);
+        Assert.NotNull(Pantalla.Line(shows[2], "IngresoOrden2"));
+        Assert.Null(Pantalla.Line(shows[2], "pnlError"));
     }
 
     [Fact]

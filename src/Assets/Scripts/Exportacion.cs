@@ -363,22 +363,22 @@ public class Exportacion : MonoBehaviour , IClearMemory{
 					outputFile.Write(_ordenesListResult.ordenes[i].fecha + ",");
 					outputFile.Write(_ordenesListResult.ordenes[i].hora + ",");
 					outputFile.Write(_ordenesListResult.ordenes[i].entidad.cuit + ",");
-					outputFile.Write(_ordenesListResult.ordenes[i].entidad.razonSocial + ",");
-					outputFile.Write(_ordenesListResult.ordenes[i].afiliado.apellido + ",");
-					outputFile.Write(_ordenesListResult.ordenes[i].afiliado.nombre + ",");
-					outputFile.Write(_ordenesListResult.ordenes[i].afiliado.tipoDocumento.descripcionTipoDocumento + ",");
+					outputFile.Write(campoCsv(_ordenesListResult.ordenes[i].entidad.razonSocial) + ",");
+					outputFile.Write(campoCsv(_ordenesListResult.ordenes[i].afiliado.apellido) + ",");
+					outputFile.Write(campoCsv(_ordenesListResult.ordenes[i].afiliado.nombre) + ",");
+					outputFile.Write(campoCsv(_ordenesListResult.ordenes[i].afiliado.tipoDocumento.descripcionTipoDocumento) + ",");
 					outputFile.Write(_ordenesListResult.ordenes[i].afiliado.numeroDocumento + ",");
-					outputFile.Write(_ordenesListResult.ordenes[i].afiliado.obraSocial.nombre + ",");
-					outputFile.Write(_ordenesListResult.ordenes[i].afiliado.planObraSocial.nombrePlan + ",");
+					outputFile.Write(campoCsv(_ordenesListResult.ordenes[i].afiliado.obraSocial.nombre) + ",");
+					outputFile.Write(campoCsv(_ordenesListResult.ordenes[i].afiliado.planObraSocial.nombrePlan) + ",");
 					outputFile.Write(_ordenesListResult.ordenes[i].nroAutorizacionInterno + ","); 
 					outputFile.Write(_ordenesListResult.ordenes[i].nroAutorizacionObraSocial + ",");
-					outputFile.Write(_ordenesListResult.ordenes[i].medicoEfector.apellido + ",");
-					outputFile.Write(_ordenesListResult.ordenes[i].medicoEfector.nombre + ",");
+					outputFile.Write(campoCsv(_ordenesListResult.ordenes[i].medicoEfector.apellido) + ",");
+					outputFile.Write(campoCsv(_ordenesListResult.ordenes[i].medicoEfector.nombre) + ",");
 					outputFile.Write(_ordenesListResult.ordenes[i].medicoEfector.numeroMatricula + ",");
 					if (_ordenesListResult.ordenes[i].medicoPrescriptor != null)
 					{
-						outputFile.Write(_ordenesListResult.ordenes[i].medicoPrescriptor.apellido + ",");
-						outputFile.Write(_ordenesListResult.ordenes[i].medicoPrescriptor.nombre + ",");
+						outputFile.Write(campoCsv(_ordenesListResult.ordenes[i].medicoPrescriptor.apellido) + ",");
+						outputFile.Write(campoCsv(_ordenesListResult.ordenes[i].medicoPrescriptor.nombre) + ",");
 						outputFile.Write(_ordenesListResult.ordenes[i].medicoPrescriptor.numeroMatricula + ",");
 					}else
 					{
@@ -386,7 +386,7 @@ public class Exportacion : MonoBehaviour , IClearMemory{
 						outputFile.Write("" + ",");
 						outputFile.Write("" + ",");
 					}
-					outputFile.WriteLine(_ordenesListResult.ordenes[i].estadoTransaccion.descripcionEstadoTransaccion);
+					outputFile.WriteLine(campoCsv(_ordenesListResult.ordenes[i].estadoTransaccion.descripcionEstadoTransaccion));
 				}
 			}
             pnlComienzo.SetActive(false);
@@ -397,6 +397,12 @@ public class Exportacion : MonoBehaviour , IClearMemory{
 
 		pnlCaller.SetActive(false);
 		pnlActual.SetActive(true);
+	}
+
+	// Un campo con coma o comillas va entre comillas (y sus comillas dobles), para no correr las columnas
+	private string campoCsv(string valor)
+	{
+		return valor != null && (valor.Contains(",") || valor.Contains("\"")) ? "\"" + valor.Replace("\"", "\"\"") + "\"" : valor;
 	}
 
 }

@@ -353,16 +353,13 @@ public class IngresoOrden : MonoBehaviour, IClearMemory {
 			_afiliado.cuil = txtCuitCredencial.text;
             _afiliado.csc = pnlIdentificacionCredencial.transform.Find("txtCSC2").GetComponent<InputField>().text;
             DateTime fecha = DateTime.Now;
-			if (txtFechaNacimientoCredencial.text != "") {
-				fecha = DateTime.ParseExact (txtFechaNacimientoCredencial.text, "dd/MM/yyyy", CultureInfo.InvariantCulture);
+			if (DateTime.TryParseExact (txtFechaNacimientoCredencial.text, "dd/MM/yyyy", CultureInfo.InvariantCulture, DateTimeStyles.None, out fecha)) {
 				_afiliado.fechaNacimiento = fecha.ToString ("yyyy-MM-dd", CultureInfo.InvariantCulture);
 			}
-			if (txtVigenciaDesdeCredencial.text != "") {
-				fecha = DateTime.ParseExact (txtVigenciaDesdeCredencial.text, "dd/MM/yyyy", CultureInfo.InvariantCulture);
+			if (DateTime.TryParseExact (txtVigenciaDesdeCredencial.text, "dd/MM/yyyy", CultureInfo.InvariantCulture, DateTimeStyles.None, out fecha)) {
 				_afiliado.vigenciaDesde = fecha.ToString ("yyyy-MM-dd", CultureInfo.InvariantCulture);
 			}
-			if (txtVigenciaHastaCredencial.text != "") {
-				fecha = DateTime.ParseExact (txtVigenciaHastaCredencial.text, "dd/MM/yyyy", CultureInfo.InvariantCulture);
+			if (DateTime.TryParseExact (txtVigenciaHastaCredencial.text, "dd/MM/yyyy", CultureInfo.InvariantCulture, DateTimeStyles.None, out fecha)) {
 				_afiliado.vigenciaHasta = fecha.ToString ("yyyy-MM-dd", CultureInfo.InvariantCulture);
 			}
 			_afiliado.numeroDocumento = txtDocumentoCredencial.text;
@@ -415,19 +412,16 @@ public class IngresoOrden : MonoBehaviour, IClearMemory {
 			_afiliado.cuil = txtCuitTipoNroDocumento.text;
             _afiliado.csc = pnlIdentificacionTipoNroDocumento.transform.Find("txtCSC").GetComponent<InputField>().text;
             DateTime fecha = DateTime.Now;
-			if (txtFechaNacimientoTipoNroDocumento.text != "") {
-				fecha = DateTime.ParseExact (txtFechaNacimientoTipoNroDocumento.text, "dd/MM/yyyy", CultureInfo.InvariantCulture);
+			if (DateTime.TryParseExact (txtFechaNacimientoTipoNroDocumento.text, "dd/MM/yyyy", CultureInfo.InvariantCulture, DateTimeStyles.None, out fecha)) {
 				_afiliado.fechaNacimiento = fecha.ToString ("yyyy-MM-dd", CultureInfo.InvariantCulture);
 			}
 			_afiliado.numeroDocumento = txtDocumentoTipoNroDocumento.text;
 			_afiliado.credencial = txtCredencialTipoNroDocumento.text;
 			_afiliado.nroOrden = txtNroOrdenTipoNroDocumento.text;
-			if (txtVigenciaDesdeTipoNroDocumento.text != "") {
-				fecha = DateTime.ParseExact (txtVigenciaDesdeTipoNroDocumento.text, "dd/MM/yyyy", CultureInfo.InvariantCulture);
+			if (DateTime.TryParseExact (txtVigenciaDesdeTipoNroDocumento.text, "dd/MM/yyyy", CultureInfo.InvariantCulture, DateTimeStyles.None, out fecha)) {
 				_afiliado.vigenciaDesde = fecha.ToString ("yyyy-MM-dd", CultureInfo.InvariantCulture);
 			}
-			if (txtVigenciaHastaTipoNroDocumento.text != "") {
-				fecha = DateTime.ParseExact (txtVigenciaHastaTipoNroDocumento.text, "dd/MM/yyyy", CultureInfo.InvariantCulture);
+			if (DateTime.TryParseExact (txtVigenciaHastaTipoNroDocumento.text, "dd/MM/yyyy", CultureInfo.InvariantCulture, DateTimeStyles.None, out fecha)) {
 				_afiliado.vigenciaHasta = fecha.ToString ("yyyy-MM-dd", CultureInfo.InvariantCulture);
 			}
 			_afiliado.activo = true;
@@ -498,12 +492,12 @@ public class IngresoOrden : MonoBehaviour, IClearMemory {
 			else {
 				lblDocumentoCredencial.color = Color.black;
 			}
-			if (uiddObraSocialTipoNroDocumento.getId() == 155 || uiddObraSocialTipoNroDocumento.getId() == 136 || uiddObraSocialTipoNroDocumento.getId() == 167) {
+			if (uiddObraSocialCredencial.getId() == 155 || uiddObraSocialCredencial.getId() == 136 || uiddObraSocialCredencial.getId() == 167) {
 				if (_afiliado.csc == "000" || _afiliado.csc == string.Empty) {
-					pnlIdentificacionTipoNroDocumento.transform.Find ("lblCsc").GetComponent<Text> ().color = Color.red;
+					pnlIdentificacionCredencial.transform.Find ("lblCsc").GetComponent<Text> ().color = Color.red;
 					result = false;
 				} else {
-					pnlIdentificacionTipoNroDocumento.transform.Find ("lblCsc").GetComponent<Text> ().color = Color.black;
+					pnlIdentificacionCredencial.transform.Find ("lblCsc").GetComponent<Text> ().color = Color.black;
 				}
 			}
 			DateTime fecha;

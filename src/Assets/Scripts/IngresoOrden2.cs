@@ -307,6 +307,7 @@ public class IngresoOrden2 : MonoBehaviour, IClearMemory
 
             }
         });
+        inpCantidad.onEndEdit.AddListener(delegate { reloadGrid(); });
         rt.Find("FilaSelected/Remove").GetComponent<Button>().onClick.AddListener(() => {
             btnRemovePrestacion_click(index);
         });
@@ -340,8 +341,8 @@ public class IngresoOrden2 : MonoBehaviour, IClearMemory
             {
                 arancel *= (1 + _prestaciones[i].porcentajeIncremento / 100);
             }
-            // Se utilizan cantidades, por eso no hay que acumular
-            total += arancel;
+            // Se utilizan cantidades: el total suma el arancel de cada unidad
+            total += arancel * _prestaciones[i].Cantidad;
             string precio = arancel.ToString("0.00");
             AddRow(i, (_prestaciones[i].codigoPrestacion + "          ").Substring(0, 10) + " " + _prestaciones[i].descripcionPrestacion, precio, _prestaciones[i].Cantidad.ToString());
         }

@@ -157,7 +157,7 @@ public class ExportacionNew : MonoBehaviour, IClearMemory
                 case 4: ob.idEstadoTransaccion = -3; break;
                 case 5: ob.idEstadoTransaccion = 3; break;
                 case 6: ob.idEstadoTransaccion = 4; break;
-                default: ob.idEstadoTransaccion = _estadoTransaccionesListResult.estadoTransacciones[this.cboEstado.value - 2].id; break;
+                default: ob.idEstadoTransaccion = _estadoTransaccionesListResult.estadoTransacciones.Find(e => e.descripcionEstadoTransaccion == this.cboEstado.options[this.cboEstado.value].text).id; break;
             }
 
             this._exportEstado = ob.idEstadoTransaccion;
@@ -637,7 +637,8 @@ public class ExportacionNew : MonoBehaviour, IClearMemory
 
                 this._fileName = "PREAMB0037." + DateTime.Now.ToString("ddMMyy", CultureInfo.InvariantCulture);
 
-                using (StreamWriter file = new StreamWriter(desktop + "\\" + this._fileName))
+                // Otra exportacion del mismo dia se agrega al archivo del dia, sin pisar las ordenes ya exportadas
+                using (StreamWriter file = new StreamWriter(desktop + "\\" + this._fileName, true))
                 {
                     for (int i = 0; i < this._ordenesListResult.ordenes.Count; i++)
                     {
@@ -671,7 +672,7 @@ public class ExportacionNew : MonoBehaviour, IClearMemory
                         line += this._ordenesListResult.ordenes[i].nroPreautorizacion.Trim().PadLeft(15, '0');
                         line += this._ordenesListResult.ordenes[i].nroAutorizacionObraSocial.Trim().PadLeft(10, '0');
                         line += this._ordenesListResult.ordenes[i].afiliado.numeroDocumento.Trim().PadLeft(10, '0');
-                        line += (_ordenesListResult.ordenes[i].afiliado.apellido.Trim() + _ordenesListResult.ordenes[i].afiliado.nombre.Trim()).PadLeft(25, '0');
+                        line += (_ordenesListResult.ordenes[i].afiliado.apellido.Trim() + _ordenesListResult.ordenes[i].afiliado.nombre.Trim()).PadLeft(25, '0').Substring(0, 25);
                         line += this.GetMatricula(_ordenesListResult.ordenes[i]);
 
                         file.WriteLine(line);
@@ -710,6 +711,12 @@ public class ExportacionNew : MonoBehaviour, IClearMemory
             string jsonExport = JsonConvert.SerializeObject(export);
             this.restAccess.POST("/Exportacion/Add", jsonExport , this.exportacionAdd_Ok);
             
+        }
+        else
+        {
+            this.pnlComienzo.SetActive(false);
+            this.mensajeArchivo.text = this._ordenesListResult.ErrorMessage;
+            this.pnlFinal.SetActive(true);
         }
 
         this.pnlCaller.SetActive(false);

@@ -140,10 +140,12 @@ public class VisualizarOrden : MonoBehaviour, IClearMemory
             chkExportacion.isOn = false;
         }
 
-        if (chkExportacion.isOn && _ordenResult.exportada)
+        if (!chkExportacion.isOn && _ordenResult.exportada)
         {
             // Already exported, can't mark it back!
+            _setting = true;
             chkExportacion.isOn = true;
+            _setting = false;
         }
 
         if (chkExportacion.isOn && !_ordenResult.exportada)
@@ -590,6 +592,9 @@ public class VisualizarOrden : MonoBehaviour, IClearMemory
 
         if (pos == -1)
         {
+            // Sin opciones para su rol (o sin estados): queda el estado actual de la orden
+            cboEstado.options.Add(new Dropdown.OptionData(_ordenResult.estadoTransaccion.descripcionEstadoTransaccion));
+            _estadoTransaccionesList.Add(_ordenResult.estadoTransaccion);
             pos = 0;
         }
         cboEstado.value = pos;
@@ -738,6 +743,14 @@ public class VisualizarOrden : MonoBehaviour, IClearMemory
             WWW wwwFrente = new WWW(urlFrente);
             while (!wwwFrente.isDone) yield return null;
 
+            // Si la imagen no se pudo bajar, queda la imagen de "sin imagen"
+            if (wwwFrente.error != null)
+            {
+                _imageFrente.sprite = spriteNoImage;
+                StartCoroutine(downloadImageDorso());
+                yield break;
+            }
+
             // Guardado local externo.
             string pathFrente = Application.persistentDataPath + "/" + currentFile.ToString().Trim() + ".tif";
             File.WriteAllBytes(pathFrente, wwwFrente.bytes);
@@ -804,6 +817,12 @@ public class VisualizarOrden : MonoBehaviour, IClearMemory
 
             WWW wwwDorso = new WWW(urlDorso);
             while (!wwwDorso.isDone) yield return null;
+
+            if (wwwDorso.error != null)
+            {
+                _imageDorso.sprite = spriteNoImage;
+                yield break;
+            }
 
             // Guardado local externo.
             string pathDorso = Application.persistentDataPath + "/" + currentFile.ToString().Trim() + ".tif";

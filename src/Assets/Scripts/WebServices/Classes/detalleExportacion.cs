@@ -6,6 +6,6 @@
 public class detalleExportacion
 {
     public int id { get; set; }
-    int idExportacion { get; set; }
-    int idTransaccion { get; set; }
+    public int idExportacion { get; set; }
+    public int idTransaccion { get; set; }
 }

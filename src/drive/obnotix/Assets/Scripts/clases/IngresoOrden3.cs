@@ -138,9 +138,9 @@ public class IngresoOrden3 : MonoBehaviour, IClearMemory
                 prestaciones[index].text = (_ordenResult.ordenDetail[i].prestacion.codigoPrestacion + "          ").Substring(0, 10) + " " + _ordenResult.ordenDetail[i].prestacion.descripcionPrestacion;
                 cantidades[index].text = dic[_ordenResult.ordenDetail[i].prestacion.codigoPrestacion].ToString();
                 aranceles[index].text = _ordenResult.ordenDetail[i].arancel.ToString("0.00");
-                totalCantidad += _ordenResult.ordenDetail[i].cantidad;
-                totalArancel += _ordenResult.ordenDetail[i].arancel;
             }
+            totalCantidad += _ordenResult.ordenDetail[i].cantidad;
+            totalArancel += _ordenResult.ordenDetail[i].arancel;
 
             if (dic.Count > 9)
             {
