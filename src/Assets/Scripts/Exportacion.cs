@@ -184,7 +184,7 @@ public class Exportacion : MonoBehaviour , IClearMemory{
 	private void medicosEfectores_Ok(string results)
 	{
 		Debug.Log("Fin Medicos Entidad " + DateTime.Now.ToString("ss:fffff"));
-		_medicosEfectoresListResult = (medicosListResult)JsonConvert.DeserializeObject<medicosListResult>(results);
+		_medicosEfectoresListResult = JsonConvert.DeserializeObject<medicosListResult>(results);
 
 		cboMedico.options.Clear();
 		cboMedico.options.Add(new Dropdown.OptionData("TODOS"));
@@ -230,7 +230,7 @@ public class Exportacion : MonoBehaviour , IClearMemory{
 	private void estadoTransacciones_Ok(string results)
 	{
         Debug.Log("Fin Estado Transacciones " + DateTime.Now.ToString("ss:fffff"));
-		_estadoTransaccionesListResult = (estadoTransaccionesListResult)JsonConvert.DeserializeObject<estadoTransaccionesListResult>(results);
+		_estadoTransaccionesListResult = JsonConvert.DeserializeObject<estadoTransaccionesListResult>(results);
         cboEstado.options.Clear();
 		cboEstado.options.Add(new Dropdown.OptionData("TODOS"));
         cboEstado.options.Add(new Dropdown.OptionData("TODOS LOS RECHAZOS"));
@@ -256,7 +256,7 @@ public class Exportacion : MonoBehaviour , IClearMemory{
     private void entidades_Ok(string results)
     {
         Debug.Log("Fin Entidades " + DateTime.Now.ToString("ss:fffff"));
-        _entidadesListResult = (entidadesListResult)JsonConvert.DeserializeObject<entidadesListResult>(results);
+        _entidadesListResult = JsonConvert.DeserializeObject<entidadesListResult>(results);
         cboEntidad.options.Clear();
         cboEntidad.options.Add(new Dropdown.OptionData("TODAS"));
         int selectedValue = -1;
@@ -298,7 +298,7 @@ public class Exportacion : MonoBehaviour , IClearMemory{
     private void obraSocial_Ok(string results)
 	{
         Debug.Log("Fin Obras Sociales " + DateTime.Now.ToString("ss:fffff"));
-		_obrasSocialesListResult = (obrasSocialesListResult)JsonConvert.DeserializeObject<obrasSocialesListResult>(results);
+		_obrasSocialesListResult = JsonConvert.DeserializeObject<obrasSocialesListResult>(results);
         cboObraSocial.options.Clear();
 		cboObraSocial.options.Add(new Dropdown.OptionData("TODAS"));
         if (_obrasSocialesListResult.ErrorCode == 0 && _obrasSocialesListResult.obrasSociales != null)
@@ -324,7 +324,7 @@ public class Exportacion : MonoBehaviour , IClearMemory{
 
     private void ordenes_Ok(string results)
 	{
-		_ordenesListResult = (ordenesListResult)JsonConvert.DeserializeObject<ordenesListResult>(results);
+		_ordenesListResult = JsonConvert.DeserializeObject<ordenesListResult>(results);
 
 		if (_ordenesListResult.ErrorCode == 0 && _ordenesListResult.ordenes != null)
 		{

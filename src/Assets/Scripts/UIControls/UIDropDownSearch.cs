@@ -168,7 +168,7 @@ public class UIDropDownSearch : MonoBehaviour
 
     private void AddRow(int i, int id, string codigo, string descripcion)
     {
-        GameObject dropDownEntry = Instantiate(dropDownOption) as GameObject;
+        GameObject dropDownEntry = Instantiate(dropDownOption);
 
         dropDownEntry.transform.SetParent(_content);
         
