@@ -207,8 +207,6 @@ public class Auditoria : MonoBehaviour, IClearMemory
 
     public void btnSeleccionarOrden_click(int index)
     {
-        int idEstadoTransaccion = _ordenesListResult.ordenes[index].estadoTransaccion.id;
-
         _index = index;
         restAccess.POST("/Orden/" + _ordenesListResult.ordenes[index].id, null, orden_Ok, null);
     }
@@ -411,7 +409,7 @@ public class Auditoria : MonoBehaviour, IClearMemory
                     _ordenesListResult.ordenes[i].estadoTransaccion.descripcionEstadoTransaccion = "REVISAR OBSERVACIONES";
                 }
                 AddRow(i, _ordenesListResult.ordenes[i]);
-            };
+            }
         }
 
         pnlCaller.SetActive(false);

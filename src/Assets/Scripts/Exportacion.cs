@@ -328,9 +328,6 @@ public class Exportacion : MonoBehaviour , IClearMemory{
 
 		if (_ordenesListResult.ErrorCode == 0 && _ordenesListResult.ordenes != null)
 		{
-			int cantidad = _ordenesListResult.ordenes.Count;
-
-
             string path = System.Environment.GetFolderPath(Environment.SpecialFolder.Desktop);
 
             DateTime ahora = DateTime.Now;

@@ -413,8 +413,8 @@ public class ExportacionNew : MonoBehaviour, IClearMemory
         
         txtCantidad.text = exportacion.cantidadOrdenes.ToString();
 
-        Text txtDesdeFecha = myRectTransform.Find("txtDesdeFecha").GetComponent<Text>(); ;
-        Text txtHastaFecha = myRectTransform.Find("txtHastaFecha").GetComponent<Text>(); ;
+        Text txtDesdeFecha = myRectTransform.Find("txtDesdeFecha").GetComponent<Text>();
+        Text txtHastaFecha = myRectTransform.Find("txtHastaFecha").GetComponent<Text>();
         
 
         if (exportacion.fechaDesde == "00000000")
@@ -437,10 +437,10 @@ public class ExportacionNew : MonoBehaviour, IClearMemory
             txtHastaFecha.text = dateValue.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture);
         }
 
-        Text txtEstado = myRectTransform.Find("txtEstado").GetComponent<Text>(); ;
-        Text txtEntidad = myRectTransform.Find("txtEntidad").GetComponent<Text>(); ;
-        Text txtMedico = myRectTransform.Find("txtMedico").GetComponent<Text>(); ;
-        Text txtObraSocial = myRectTransform.Find("txtObraSocial").GetComponent<Text>(); ;
+        Text txtEstado = myRectTransform.Find("txtEstado").GetComponent<Text>();
+        Text txtEntidad = myRectTransform.Find("txtEntidad").GetComponent<Text>();
+        Text txtMedico = myRectTransform.Find("txtMedico").GetComponent<Text>();
+        Text txtObraSocial = myRectTransform.Find("txtObraSocial").GetComponent<Text>();
         
         if (exportacion.estadoTransaccion != null)
         {
@@ -589,7 +589,7 @@ public class ExportacionNew : MonoBehaviour, IClearMemory
             
         }
 
-        Text txtCantidad = myRectTransform.Find("txtCantidad").GetComponent<Text>(); ;
+        Text txtCantidad = myRectTransform.Find("txtCantidad").GetComponent<Text>();
         txtCantidad.text = i.ToString();
 
         this._exportCantidad = i;
@@ -632,7 +632,6 @@ public class ExportacionNew : MonoBehaviour, IClearMemory
         {
             if (this._ordenesListResult.ordenes != null)
             {
-                int cantidad = this._ordenesListResult.ordenes.Count;
                 string desktop = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Desktop);
 
                 this._fileName = "PREAMB0037." + DateTime.Now.ToString("ddMMyy", CultureInfo.InvariantCulture);

@@ -74,7 +74,7 @@ public class IngresoOrden3 : MonoBehaviour, IClearMemory
         FechaHora.text = l_fecha + " " + l_hora;
         Entidad.text = _ordenResult.entidad.razonSocial;
         Afiliado.text = _ordenResult.afiliado.apellido + ", " + _ordenResult.afiliado.nombre;
-        ObraSocial.text = _ordenResult.afiliado.obraSocial.nombre.Trim() + " - " + _ordenResult.afiliado.planObraSocial.nombrePlan.Trim(); ;
+        ObraSocial.text = _ordenResult.afiliado.obraSocial.nombre.Trim() + " - " + _ordenResult.afiliado.planObraSocial.nombrePlan.Trim();
         Credencial.text = string.Format(
             "{0}|{1}|{2}",
             _ordenResult.afiliado.credencial,
@@ -250,7 +250,6 @@ public class IngresoOrden3 : MonoBehaviour, IClearMemory
             };
             process.Start();
             process.WaitForExit();
-            var elErrorcode = process.ExitCode;
         }
         catch (Exception ex)
         {
