@@ -144,16 +144,16 @@ public class Auditoria : MonoBehaviour, IClearMemory
                     search.idEstadoTransaccion = -2;
                     break;
                 case 2:
-                    search.idEstadoTransaccion = 1; //OrdenVerificadaSinImagenes
+                    search.idEstadoTransaccion = (int)estadoTransaccionEnum.OrdenVerificadaSinImagenes;
                     break;
                 case 3:
-                    search.idEstadoTransaccion = 6; //ImagenesCargadas
+                    search.idEstadoTransaccion = (int)estadoTransaccionEnum.ImagenesCargadas;
                     break;
                 case 4:
                     search.idEstadoTransaccion = -3;
                     break;
                 case 5:
-                    search.idEstadoTransaccion = 3; //VERIFICADA Y RECHAZADA
+                    search.idEstadoTransaccion = (int)estadoTransaccionEnum.VerificadaYRechazada;
                     break;
                 case 6:
                     search.idEstadoTransaccion = 4;  //RECHAZADA
@@ -225,7 +225,7 @@ public class Auditoria : MonoBehaviour, IClearMemory
         estado.text = estadoTransaccion.id > 6 ? "REVISAR OBSERVACIONES" : estadoTransaccion.descripcionEstadoTransaccion;
         if (estadoTransaccion.id == (int)estadoTransaccionEnum.OrdenVerificadaSinImagenes) estado.color = Color.gray;
         if (estadoTransaccion.id == (int)estadoTransaccionEnum.ImagenesCargadas) estado.color = Color.blue;
-        if (estadoTransaccion.id == 2 || estadoTransaccion.id > 3 && estadoTransaccion.id != 6) estado.color = Color.red;
+        if (estadoTransaccion.id == 2 || estadoTransaccion.id > 3 && estadoTransaccion.id != (int)estadoTransaccionEnum.ImagenesCargadas) estado.color = Color.red;
         if (estadoTransaccion.id == (int)estadoTransaccionEnum.VerificadaYRechazada) estado.color = new Color32(0, 170, 80, 255); //RECHAZADA
     }
 
@@ -317,7 +317,7 @@ public class Auditoria : MonoBehaviour, IClearMemory
 
         if (ordenResult.estadoTransaccion.id == (int)estadoTransaccionEnum.OrdenVerificadaSinImagenes) estado.color = Color.gray;
         if (ordenResult.estadoTransaccion.id == (int)estadoTransaccionEnum.ImagenesCargadas) estado.color = Color.blue;
-        if (ordenResult.estadoTransaccion.id == 2 || ordenResult.estadoTransaccion.id > 3 && ordenResult.estadoTransaccion.id != 6) estado.color = Color.red;
+        if (ordenResult.estadoTransaccion.id == 2 || ordenResult.estadoTransaccion.id > 3 && ordenResult.estadoTransaccion.id != (int)estadoTransaccionEnum.ImagenesCargadas) estado.color = Color.red;
         if (ordenResult.estadoTransaccion.id == (int)estadoTransaccionEnum.VerificadaYRechazada) estado.color = new Color32(0, 170, 80, 255); //RECHAZADA
         int index = i;
         rct.Find("FilaSelected/Edit").GetComponent<Button>().onClick.AddListener(() => { btnSeleccionarOrden_click(index); });

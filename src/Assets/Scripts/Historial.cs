@@ -57,13 +57,13 @@ public class Historial : MonoBehaviour
         Text estatus = _rect.transform.Find("Estado").GetComponent<Text>();
         estatus.text = estado;
 
-        if (idEstado == 1)
+        if (idEstado == (int)estadoTransaccionEnum.OrdenVerificadaSinImagenes)
             estatus.color = Color.blue;
 
         if (idEstado == 2 || idEstado > 3)
             estatus.color = Color.red;
 
-        if (idEstado == 3)
+        if (idEstado == (int)estadoTransaccionEnum.VerificadaYRechazada)
             estatus.color = new Color32(0, 170, 80, 255);
 
         _rows.Add(_row);

@@ -128,7 +128,7 @@ public class IngresoOrden2 : MonoBehaviour, IClearMemory
         autorizacionOrden.ordenDetail = new ordenDetailList();
         autorizacionOrden.afiliado = _afiliado;
         autorizacionOrden.idEntidad = _idEntidad;
-        autorizacionOrden.idEstado = 1;
+        autorizacionOrden.idEstado = (int)estadoTransaccionEnum.OrdenVerificadaSinImagenes;
         if (uiddMedicosEfectores.getId() > 0) {
             autorizacionOrden.idMedicoEfector = uiddMedicosEfectores.getId();
         }

@@ -152,10 +152,10 @@ public class ExportacionNew : MonoBehaviour, IClearMemory
             {
                 case 0: ob.idEstadoTransaccion = -1; break;
                 case 1: ob.idEstadoTransaccion = -2; break;
-                case 2: ob.idEstadoTransaccion = 1; break;
-                case 3: ob.idEstadoTransaccion = 6; break;
+                case 2: ob.idEstadoTransaccion = (int)estadoTransaccionEnum.OrdenVerificadaSinImagenes; break;
+                case 3: ob.idEstadoTransaccion = (int)estadoTransaccionEnum.ImagenesCargadas; break;
                 case 4: ob.idEstadoTransaccion = -3; break;
-                case 5: ob.idEstadoTransaccion = 3; break;
+                case 5: ob.idEstadoTransaccion = (int)estadoTransaccionEnum.VerificadaYRechazada; break;
                 case 6: ob.idEstadoTransaccion = 4; break;
                 default: ob.idEstadoTransaccion = _estadoTransaccionesListResult.estadoTransacciones.Find(e => e.descripcionEstadoTransaccion == this.cboEstado.options[this.cboEstado.value].text).id; break;
             }

@@ -135,7 +135,7 @@ public class VisualizarOrden : MonoBehaviour, IClearMemory
             return;
         }
 
-        if (_ordenResult.estadoTransaccion.id != 3)
+        if (_ordenResult.estadoTransaccion.id != (int)estadoTransaccionEnum.VerificadaYRechazada)
         {
             chkExportacion.isOn = false;
         }
@@ -478,7 +478,7 @@ public class VisualizarOrden : MonoBehaviour, IClearMemory
         {
             if (_auth.isColegio())
             {
-                if (_ordenResult.estadoTransaccion.id == 1)
+                if (_ordenResult.estadoTransaccion.id == (int)estadoTransaccionEnum.OrdenVerificadaSinImagenes)
                 {
                     cboEstado.options.Add(new Dropdown.OptionData("PENDIENTE SIN IMAGEN"));
                     cboEstado.options.Add(new Dropdown.OptionData("AUDITADA"));
@@ -491,7 +491,7 @@ public class VisualizarOrden : MonoBehaviour, IClearMemory
                     pos = 0;
                     currentAuditada = 1;
                 }
-                if (_ordenResult.estadoTransaccion.id == 6)
+                if (_ordenResult.estadoTransaccion.id == (int)estadoTransaccionEnum.ImagenesCargadas)
                 {
                     cboEstado.options.Add(new Dropdown.OptionData("PENDIENTE CON IMAGEN"));
                     cboEstado.options.Add(new Dropdown.OptionData("AUDITADA"));
@@ -504,7 +504,7 @@ public class VisualizarOrden : MonoBehaviour, IClearMemory
                     currentAuditada = 1;
                     pos = 0;
                 }
-                if ((_ordenResult.estadoTransaccion.id == 2) || (_ordenResult.estadoTransaccion.id == 3) || (_ordenResult.estadoTransaccion.id > 6) || (_ordenResult.estadoTransaccion.id == 999))
+                if ((_ordenResult.estadoTransaccion.id == 2) || (_ordenResult.estadoTransaccion.id == (int)estadoTransaccionEnum.VerificadaYRechazada) || (_ordenResult.estadoTransaccion.id > 6) || (_ordenResult.estadoTransaccion.id == 999))
                 {
                     cboEstado.options.Add(new Dropdown.OptionData("PENDIENTE SIN IMAGEN"));
                     cboEstado.options.Add(new Dropdown.OptionData("PENDIENTE CON IMAGEN"));
@@ -523,7 +523,7 @@ public class VisualizarOrden : MonoBehaviour, IClearMemory
                     {
                         pos = 4;
                     }
-                    else if (_ordenResult.estadoTransaccion.id == 3)
+                    else if (_ordenResult.estadoTransaccion.id == (int)estadoTransaccionEnum.VerificadaYRechazada)
                     {
                         pos = 2;
                     }
@@ -535,19 +535,19 @@ public class VisualizarOrden : MonoBehaviour, IClearMemory
             }
             if (_auth.isMedico() || _auth.isEntidad())
             {
-                if (_ordenResult.estadoTransaccion.id == 1)
+                if (_ordenResult.estadoTransaccion.id == (int)estadoTransaccionEnum.OrdenVerificadaSinImagenes)
                 {
                     cboEstado.options.Add(new Dropdown.OptionData("PENDIENTE SIN IMAGEN"));
                     _estadoTransaccionesList.Add(_estadoTransaccionesListResult.estadoTransacciones[0]); // Sin Imagen
                     pos = 0;
                 }
-                if (_ordenResult.estadoTransaccion.id == 6)
+                if (_ordenResult.estadoTransaccion.id == (int)estadoTransaccionEnum.ImagenesCargadas)
                 {
                     cboEstado.options.Add(new Dropdown.OptionData("PENDIENTE CON IMAGEN"));
                     _estadoTransaccionesList.Add(_estadoTransaccionesListResult.estadoTransacciones[4]); // Con Imagen
                     pos = 0;
                 }
-                if (_ordenResult.estadoTransaccion.id == 3)
+                if (_ordenResult.estadoTransaccion.id == (int)estadoTransaccionEnum.VerificadaYRechazada)
                 {
                     cboEstado.options.Add(new Dropdown.OptionData("AUDITADA"));
                     _estadoTransaccionesList.Add(_estadoTransaccionesListResult.estadoTransacciones[2]);
@@ -564,17 +564,17 @@ public class VisualizarOrden : MonoBehaviour, IClearMemory
             }
             if (_auth.isEntidad())
             {
-                if ((_ordenResult.estadoTransaccion.id == 1) || (_ordenResult.estadoTransaccion.id == 6))
+                if ((_ordenResult.estadoTransaccion.id == (int)estadoTransaccionEnum.OrdenVerificadaSinImagenes) || (_ordenResult.estadoTransaccion.id == (int)estadoTransaccionEnum.ImagenesCargadas))
                 {
                     cboEstado.options.Clear();
                     _estadoTransaccionesList.Clear();
-                    if (_ordenResult.estadoTransaccion.id == 1)
+                    if (_ordenResult.estadoTransaccion.id == (int)estadoTransaccionEnum.OrdenVerificadaSinImagenes)
                     {
                         cboEstado.options.Add(new Dropdown.OptionData("PENDIENTE SIN IMAGEN"));
                         _estadoTransaccionesList.Add(_estadoTransaccionesListResult.estadoTransacciones[0]); // Sin Imagen
                         pos = 0;
                     }
-                    if (_ordenResult.estadoTransaccion.id == 6 )
+                    if (_ordenResult.estadoTransaccion.id == (int)estadoTransaccionEnum.ImagenesCargadas )
                     {
                         cboEstado.options.Add(new Dropdown.OptionData("PENDIENTE CON IMAGEN"));
                         _estadoTransaccionesList.Add(_estadoTransaccionesListResult.estadoTransacciones[4]); // Con Imagen
