@@ -572,7 +572,7 @@ public class ExportacionNew : MonoBehaviour, IClearMemory
         this.clearGridResumen();
 
         this._exportacionesResumenListResult = JsonConvert.DeserializeObject<exportacionesResumenListResult>(results);
-        int i = 0;
+        int total = 0;
         if (this._exportacionesResumenListResult.ErrorCode == 0 && this._exportacionesResumenListResult.exportacionesResumen != null)
         {
             int cantidad = this._exportacionesResumenListResult.exportacionesResumen.Count;
@@ -583,16 +583,16 @@ public class ExportacionNew : MonoBehaviour, IClearMemory
             for (int j = 0; j < this._exportacionesResumenListResult.exportacionesResumen.Count; j++)
             {
                 this.AddRowResumen(j, this._exportacionesResumenListResult.exportacionesResumen[j]);
-                i += this._exportacionesResumenListResult.exportacionesResumen[j].cantidad;
+                total += this._exportacionesResumenListResult.exportacionesResumen[j].cantidad;
             }
 
             
         }
 
         Text txtCantidad = myRectTransform.Find("txtCantidad").GetComponent<Text>();
-        txtCantidad.text = i.ToString();
+        txtCantidad.text = total.ToString();
 
-        this._exportCantidad = i;
+        this._exportCantidad = total;
         this.pnlDatosExportacion.SetActive(true);
     }
 

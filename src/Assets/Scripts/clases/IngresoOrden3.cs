@@ -262,15 +262,15 @@ public class IngresoOrden3 : MonoBehaviour, IClearMemory
         ordenResultItemList resultado = new ordenResultItemList();
         foreach (var item in lista)
         {
-            var aux = resultado.FirstOrDefault(x => x.prestacion.codigoPrestacion == item.prestacion.codigoPrestacion);
-            if (aux == null)
+            var agrupado = resultado.FirstOrDefault(x => x.prestacion.codigoPrestacion == item.prestacion.codigoPrestacion);
+            if (agrupado == null)
             {
                 resultado.Add(new ordenResultItem { nroItem = item.nroItem, prestacion = item.prestacion, cantidad = 1, arancel = item.arancel });
             }
             else
             {
-                aux.cantidad++;
-                aux.arancel += item.arancel;
+                agrupado.cantidad++;
+                agrupado.arancel += item.arancel;
             }
         }
         return resultado;
