@@ -74,7 +74,7 @@ public class menuControl : MonoBehaviour
 
     public void menuOptionClick()
     {
-        string _gameObj = UnityEngine.EventSystems.EventSystem.current.currentSelectedGameObject.name;
+        string _option = UnityEngine.EventSystems.EventSystem.current.currentSelectedGameObject.name;
         this.clearOptions();
 
         string _permission = "";
@@ -85,25 +85,25 @@ public class menuControl : MonoBehaviour
         if (_auth.isEntidad()) _permission = "mnuFull";
         if (_auth.isMedico()) _permission = "mnuAuditoria";
 
-        switch (_gameObj)
+        switch (_option)
         {
             case "ordenDeConsulta":
-                _lastSelectedOption = "MainScreen/MainArea/menuPanel/" + _permission + "/" + _gameObj + "/Light";
+                _lastSelectedOption = "MainScreen/MainArea/menuPanel/" + _permission + "/" + _option + "/Light";
                 GameObject.Find(_lastSelectedOption).GetComponent<Image>().color = _selectedColor;
                 pnlIngresoOrden_click();
                 break;
             case "auditoria":
-                _lastSelectedOption = "MainScreen/MainArea/menuPanel/" + _permission + "/" + _gameObj + "/Light";
+                _lastSelectedOption = "MainScreen/MainArea/menuPanel/" + _permission + "/" + _option + "/Light";
                 GameObject.Find(_lastSelectedOption).GetComponent<Image>().color = _selectedColor;
                 pnlAuditoria_click();
                 break;
             case "escaneo":
-                _lastSelectedOption = "MainScreen/MainArea/menuPanel/" + _permission + "/" + _gameObj + "/Light";
+                _lastSelectedOption = "MainScreen/MainArea/menuPanel/" + _permission + "/" + _option + "/Light";
                 GameObject.Find(_lastSelectedOption).GetComponent<Image>().color = _selectedColor;
                 pnlEscaneo_click();
                 break;
             case "exportacion":
-                _lastSelectedOption = "MainScreen/MainArea/menuPanel/" + _permission + "/" + _gameObj + "/Light";
+                _lastSelectedOption = "MainScreen/MainArea/menuPanel/" + _permission + "/" + _option + "/Light";
                 GameObject.Find(_lastSelectedOption).GetComponent<Image>().color = _selectedColor;
                 pnlExportacion_click();
                 break;

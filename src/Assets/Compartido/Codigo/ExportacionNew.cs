@@ -530,7 +530,7 @@ public class ExportacionNew : MonoBehaviour, IClearMemory
         {
             for (int i = 0; i < this._estadoTransaccionesListResult.estadoTransacciones.Count; i++)
             {
-                if (this._estadoTransaccionesListResult.estadoTransacciones[i].id > 2 && this._estadoTransaccionesListResult.estadoTransacciones[i].id != 6)
+                if (this._estadoTransaccionesListResult.estadoTransacciones[i].id > 2 && this._estadoTransaccionesListResult.estadoTransacciones[i].id != (int)estadoTransaccionEnum.ImagenesCargadas)
                 {
                     this.cboEstado.options.Add(new Dropdown.OptionData(this._estadoTransaccionesListResult.estadoTransacciones[i].descripcionEstadoTransaccion));
                 }
