@@ -273,8 +273,13 @@ public class Auditoria : MonoBehaviour, IClearMemory
     private void loadCombos()
     {
         uiddEntidad.setText("");
+        uiddEntidad.setId(-1);
+        uiddEntidad.setInteractable();
         uiddMedico.setText("");
+        uiddMedico.setId(-1);
+        uiddMedico.setInteractable();
         uiddObraSocial.setText("");
+        uiddObraSocial.setId(-1);
 
         if (_auth.isEntidad())
         {

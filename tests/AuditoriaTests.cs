@@ -124,4 +124,13 @@ public class AuditoriaTests
         Assert.Contains("uiddEntidad\n    InputField [Clinica del Sur] (not interactable)", shows[2]);
         Assert.Equal(1, Pantalla.Count(output, "/Ordenes\n"));
     }
+
+    [Fact]
+    public void ColegioAfterAnEntidadsLogoutSearchesEveryEntidad()
+    {
+        string output = Pantalla.Run(Entidad + "menu logout\n" + Colegio + Buscar + "show Auditoria.uiddEntidad");
+        Assert.Contains("\"idEntidad\":-1", output);
+        Assert.DoesNotContain("\"idEntidad\":1,", output);
+        Assert.Contains("uiddEntidad\n  InputField []\n", Pantalla.Shows(output).Last());
+    }
 }

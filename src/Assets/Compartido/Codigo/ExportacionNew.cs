@@ -330,8 +330,13 @@ public class ExportacionNew : MonoBehaviour, IClearMemory
     private void loadCombos()
     {
         this.uiddEntidad.setText("");
+        this.uiddEntidad.setId(-1);
+        this.uiddEntidad.setInteractable();
         this.uiddMedico.setText("");
+        this.uiddMedico.setId(-1);
+        this.uiddMedico.setInteractable();
         this.uiddObraSocial.setText("");
+        this.uiddObraSocial.setId(-1);
 
         if (this._auth.isEntidad())
         {
