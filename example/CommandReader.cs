@@ -73,7 +73,7 @@ public static class CommandReader
     {
         var go = Resolve(path);
         var field = go.GetComponent<UIDropDownSearch>() != null ? go.transform.Find("InputField").GetComponent<InputField>() : go.GetComponent<InputField>();
-        if (!Usable(field, path) || field.readOnly) { if (field.readOnly) Console.WriteLine("error: read only: " + path); return; }
+        if (!Usable(field, path) || field.readOnly) { if (field != null && field.readOnly) Console.WriteLine("error: read only: " + path); return; }
         field.Select();
         field.ActivateInputField();
         field.text = text;

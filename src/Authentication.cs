@@ -33,7 +33,7 @@ public class Authentication : MonoBehaviour
     {
         if (_isInCurrentPanel)
         {
-            if (Input.GetKey(KeyCode.KeypadEnter) || Input.GetKey(KeyCode.Return))
+            if (Input.GetKeyDown(KeyCode.KeypadEnter) || Input.GetKeyDown(KeyCode.Return))
             {
                 btnIngresar_click();
             }
@@ -65,6 +65,7 @@ public class Authentication : MonoBehaviour
         _isColegio = false;
         _isMedico = false;
         _isEntidad = false;
+        _isSupervisor = false;
         _isInCurrentPanel = true;
         _authenticationResult = null;
 

@@ -16,7 +16,7 @@ public class AuditoriaTests
     {
         string output = Pantalla.Run(Colegio + "type Auditoria.uiddEntidad sur\nwait\npress Auditoria.uiddEntidad/ScrollView/Viewport/Content/#0\n"
             + "type Auditoria.txtFechaDesde 01112026\ntype Auditoria.txtFechaHasta 31/12/2026\n" + Buscar + "show Auditoria.pnlContainer\nclick Auditoria.btnSiguiente_click\nwait\nshow Auditoria.pnlActual\n"
-            + "click Auditoria.btnAtras_click\nwait\nclick Auditoria.btnSiguiente_click\nwait\npick Auditoria.cboEstado 5\ntype Auditoria.uiddObraSocial ospe\nwait\npress Auditoria.uiddObraSocial/ScrollView/Viewport/Content/#0\n" + Buscar + "show Auditoria.pnlContainer");
+            + "click Auditoria.btnAtras_click\nwait\nclick Auditoria.btnSiguiente_click\nwait\npick Auditoria.cboEstado 5\ntype Auditoria.uiddObraSocial OSDE\nwait\npress Auditoria.uiddObraSocial/ScrollView/Viewport/Content/#0\ntype Auditoria.uiddObraSocial ospe\nwait\npress Auditoria.uiddObraSocial/ScrollView/Viewport/Content/#0\n" + Buscar + "show Auditoria.pnlContainer");
         string[] shows = Pantalla.Shows(output);
         Assert.Equal(10, Pantalla.Count(shows[1], "row(Clone)"));
         Assert.Contains("FechaHora \"03/11/26 09:15\"\n    NroAutorizacion \"100001\"\n    MedicoEfector \"Perez, Juan\"\n    ObraSocial \"OSDE\"\n    Estado \"AUDITADA\" (#00AA50)", shows[1]);
@@ -49,10 +49,11 @@ public class AuditoriaTests
     }
 
     [Fact]
-    public void ScannedImagesThatCannotBeFetchedShowTheNoImagePicture()
+    public void ScannedImagesThatCannotBeFetchedShowTheNoImagePictureAndNoDocumentPrintsNothing()
     {
         string output = Pantalla.Run(Colegio + "type Auditoria.txtNroOrdenDesde 100011\ntype Auditoria.txtNroOrdenHasta 100011\n" + Buscar
-            + "click Auditoria.btnSeleccionarOrden_click 0\nwait\nshow VisualizarOrden._content\nclick VisualizarOrden.btnDorso\nshow VisualizarOrden._content");
+            + "click Auditoria.btnSeleccionarOrden_click 0\nwait\nshow VisualizarOrden._content\nclick VisualizarOrden.btnDorso\nshow VisualizarOrden._content\nclick VisualizarOrden.btnBack\n"
+            + "type Auditoria.txtNroOrdenDesde 100005\ntype Auditoria.txtNroOrdenHasta 100005\n" + Buscar + "click Auditoria.btnSeleccionarOrden_click 0\nwait\nclick VisualizarOrden.btnImprimir");
         string[] shows = Pantalla.Shows(output);
         Assert.Contains("_imageFrente image 100x100", shows[1]);
         Assert.Contains("_imageDorso image 100x100", shows[2]);

@@ -33,14 +33,15 @@ public class ExportacionTests
     }
 
     [Fact]
-    public void AfiliadoNameWithACommaOrLongerThanItsFieldKeepsToItsColumns()
+    public void AfiliadoFieldsLongerThanTheirColumnsAndLargeAmountsKeepToTheirColumns()
     {
         string output = Pantalla.Run(Pantalla.Login("clinica", "clinica1") + "menu ordenDeConsulta\nwait\ntype IngresoOrden.txtDocumentoTipoNroDocumento 30111222\nkey Return\nwait\n"
-            + "type IngresoOrden.txtApellidoTipoNroDocumento Garcia de la Torre Paz, Jr\nclick IngresoOrden.btnSiguiente_click\nwait\n"
+            + "type IngresoOrden.txtApellidoTipoNroDocumento Garcia de la Torre Paz, Jr\ntype IngresoOrden.txtCredencialTipoNroDocumento 612345678012345\nclick IngresoOrden.btnSiguiente_click\nwait\n"
             + "type IngresoOrden2.uiddMedicosEfectores gom\nwait\npress IngresoOrden2.uiddMedicosEfectores/ScrollView/Viewport/Content/#0\n"
             + "click IngresoOrden2.btnAddPrestacion_click\ntype IngresoOrden2.txtCodigoPrestacion 420101\nclick IngresoOrden2.btnBuscarPrestacion_click\nwait\nclick IngresoOrden2.btnSeleccionarPrestacion_click 0\n"
-            + "click IngresoOrden2.btnAutorizar_click\nwait\nclick Exportacion.EnterForm\nwait\npick Exportacion.cboEstado 2\nclick Exportacion.btnBuscar_click\nwait\nshow Exportacion.pnlFin\n"
-            + "menu logout\n" + Colegio + Buscar + "click ExportacionNew.btnExportar_click\nwait");
+            + "type IngresoOrden2.pnlContainerPrestaciones/#0/Cantidad 100\nclick IngresoOrden2.btnAutorizar_click\nwait\nclick Exportacion.EnterForm\nwait\npick Exportacion.cboEstado 2\nclick Exportacion.btnBuscar_click\nwait\nshow Exportacion.pnlFin\n"
+            + "menu logout\n" + Pantalla.Login("colegio", "colegio1") + "menu auditoria\nwait\ntype Auditoria.txtNroOrdenDesde 100017\ntype Auditoria.txtNroOrdenHasta 100017\nclick Auditoria.btnBuscar_click\nwait\n"
+            + "click Auditoria.btnSeleccionarOrden_click 0\nwait\npick VisualizarOrden.cboEstado 1\nclick VisualizarOrden.btnGrabar\nwait\nmenu exportacion\nwait\n" + Buscar + "click ExportacionNew.btnExportar_click\nwait");
         string csv = Pantalla.Shows(output)[1];
         csv = csv.Substring(csv.IndexOf("El nombre es: ") + 14).Split('"')[0];
         Assert.Equal("20261117,083000,30-70000001-5,Clinica del Sur,\"Garcia de la Torre Paz, Jr\",Ana,DNI,30111222,OSDE,OSDE 210,100005,0155100005,Gomez,Maria,23456,Perez,Juan,12345,PENDIENTE SIN IMAGEN",
@@ -48,6 +49,8 @@ public class ExportacionTests
         string[] lines = File.ReadAllLines(Desktop("PREAMB0037." + DateTime.Now.ToString("ddMMyy")));
         Assert.Single(lines.Select(l => l.Length).Distinct());
         Assert.EndsWith("0030111222Garcia de la Torre Paz, J0023456", lines[3]);
+        Assert.Contains("N6123456780123450000010000", lines[3]);
+        Assert.Contains("10000010000000          N", lines.Last());
     }
 
     [Fact]

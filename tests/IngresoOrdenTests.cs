@@ -42,7 +42,7 @@ public class IngresoOrdenTests
             + "type IngresoOrden.txtFechaNacimientoTipoNroDocumento 01021990\ntype IngresoOrden.txtCredencialTipoNroDocumento 777\ntype IngresoOrden.txtVigenciaHastaTipoNroDocumento 31122029\n"
             + "type IngresoOrden.uiddObraSocialTipoNroDocumento iom\nwait\npress IngresoOrden.uiddObraSocialTipoNroDocumento/ScrollView/Viewport/Content/#0\n"
             + "type IngresoOrden.uiddPlanTipoNroDocumento gen\nwait\npress IngresoOrden.uiddPlanTipoNroDocumento/ScrollView/Viewport/Content/#0\n"
-            + Orden + Efector + Prestacion("4203") + "click IngresoOrden2.btnAutorizar_click\nwait\n"
+            + "key Return\nwait\n" + Efector + Prestacion("4203") + "click IngresoOrden2.btnAutorizar_click\nwait\n"
             + "click IngresoOrden3.Imprimir_click\nwait\nclick IngresoOrden3.NuevaOrden_click\nwait\ntype IngresoOrden.txtDocumentoTipoNroDocumento 40555666\nkey Return\nwait\nshow IngresoOrden.pnlIdentificacionTipoNroDocumento");
         string[] shows = output.Split(new[] { "> show" }, System.StringSplitOptions.None);
         Assert.NotNull(Pantalla.Line(shows[1], "pnlMsgBox"));

@@ -7,7 +7,9 @@ public class LoginTests
     [Fact]
     public void EmptyLoginPlaysWrongLoginAndSendsNothing()
     {
-        string output = Pantalla.Run("click Authentication.btnIngresar_click\nshow MainScreen/MainArea/Login");
+        string output = Pantalla.Run("type Authentication.pnlActual admin\nclick Authentication.btnIngresar_click\nshow MainScreen/MainArea/Login");
+        Assert.Contains("error: no such control: Authentication.pnlActual", output);
+        Assert.DoesNotContain("exception", output);
         Assert.Contains("Panel animator: WrongLogin", output);
         Assert.DoesNotContain("ENVIADO", output);
     }

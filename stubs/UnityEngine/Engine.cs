@@ -290,7 +290,7 @@ namespace UnityEngine
         internal static void DestroyNow(Object obj)
         {
             if (obj is Component component) { component.gameObject.components.Remove(component); component.destroyed = true; return; }
-            var go = (GameObject)obj;
+            if (!(obj is GameObject go)) { obj.destroyed = true; return; }
             if (go.transform.parent != null) go.transform.parent.children.Remove(go.transform);
             roots.Remove(go);
             foreach (var g in go.Subtree()) g.destroyed = true;

@@ -391,6 +391,12 @@ public class Exportacion : MonoBehaviour , IClearMemory{
             pnlFin.SetActive(true);
 
         }
+        else
+        {
+            pnlComienzo.SetActive(false);
+            mensajeArchivo.text = _ordenesListResult.ErrorMessage;
+            pnlFin.SetActive(true);
+        }
 
 		pnlCaller.SetActive(false);
 		pnlActual.SetActive(true);

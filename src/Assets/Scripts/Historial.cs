@@ -74,6 +74,7 @@ public class Historial : MonoBehaviour
     private void auditoria_Ok(string results)
     {
         auditoriaResult _lista = JsonConvert.DeserializeObject<auditoriaResult>(results);
+        if (_lista.items == null) return;
         int _count = _lista.items.Count;
 
         RectTransform _rect = pnlContainer.GetComponent<RectTransform>();

@@ -162,6 +162,7 @@ public class IngresoOrden : MonoBehaviour, IClearMemory {
 
 	public void EnterForm() {
 		_isInCurrentForm = true;
+		_processingEnter = false;
 		clearAll ();
 		setNotInteractable ();
 		pnlError.SetActive (false);

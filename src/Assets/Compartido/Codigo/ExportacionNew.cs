@@ -658,7 +658,7 @@ public class ExportacionNew : MonoBehaviour, IClearMemory
                         line += "100";
                         line += "100";
                         line += this._ordenesListResult.ordenes[i].cantidad.ToString().Trim().PadLeft(3, '0');
-                        line += (Mathf.Round(this._ordenesListResult.ordenes[i].arancel * 100)).ToString().Trim().PadLeft(11, '0');
+                        line += ((long)Mathf.Round(this._ordenesListResult.ordenes[i].arancel * 100)).ToString().Trim().PadLeft(11, '0');
                         line += "          ";
 
                         if (this._ordenesListResult.ordenes[i].gravado)
@@ -671,7 +671,7 @@ public class ExportacionNew : MonoBehaviour, IClearMemory
                         }
 
                         string nroOrden = (this._ordenesListResult.ordenes[i].afiliado.credencial.Trim() + this._ordenesListResult.ordenes[i].afiliado.nroOrden.Trim()).PadLeft(16, '0');
-                        line += nroOrden.Length > 18 ? nroOrden.Substring(0, 18) : nroOrden;
+                        line += nroOrden.Length > 16 ? nroOrden.Substring(0, 16) : nroOrden;
                         line += this._ordenesListResult.ordenes[i].nroAutorizacionInterno.Trim().PadLeft(10, '0');
                         line += this._ordenesListResult.ordenes[i].nroPreautorizacion.Trim().PadLeft(15, '0');
                         line += this._ordenesListResult.ordenes[i].nroAutorizacionObraSocial.Trim().PadLeft(10, '0');

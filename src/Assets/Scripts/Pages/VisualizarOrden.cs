@@ -45,6 +45,7 @@ public class VisualizarOrden : MonoBehaviour, IClearMemory
     bool showing;
     int currentAuditada = -1;
     int _currentDocumento = -1;
+    Sprite _spriteFrente, _spriteDorso;
     int currentFile;
 
     private bool _setting = false;
@@ -442,6 +443,10 @@ public class VisualizarOrden : MonoBehaviour, IClearMemory
             pnlInfo.gameObject.SetActive(false);
         }
 
+        // Sin documentos, o con la imagen todavia bajando, no hay nada que imprimir
+        if (_imageFrente.sprite == null)
+            return;
+
         Print.PrintTexture(_imageFrente.sprite.texture.EncodeToPNG(), 1, null);
     }
 
@@ -760,6 +765,9 @@ public class VisualizarOrden : MonoBehaviour, IClearMemory
 
             // Crear e insertar imagen
             imagen.Save(Application.persistentDataPath + "/" + currentFile.ToString().Trim() + ".jpg", ImageFormat.Jpeg);
+            imagen.Dispose();
+            // La imagen del documento anterior libera su textura y su sprite antes de crear los nuevos
+            if (_spriteFrente != null) { Destroy(_spriteFrente.texture); Destroy(_spriteFrente); }
             Texture2D loadTexture = new Texture2D(4, 4);
 
             byte[] bytesArchivoFrente = File.ReadAllBytes(Application.persistentDataPath + "/" + currentFile.ToString().Trim() + ".jpg");
@@ -769,6 +777,7 @@ public class VisualizarOrden : MonoBehaviour, IClearMemory
             Sprite spriteImageFrente = Sprite.Create(loadTexture, new Rect(0, 0, loadTexture.width, loadTexture.height), new Vector2(0.5f, 0.5f));
 
             _imageFrente.sprite = spriteImageFrente;
+            _spriteFrente = spriteImageFrente;
         }
         else
         {
@@ -831,8 +840,10 @@ public class VisualizarOrden : MonoBehaviour, IClearMemory
             // Transformación de TIF a JPG
             Bitmap imagen = new Bitmap(pathDorso);
             imagen.Save(Application.persistentDataPath + "/" + currentFile.ToString().Trim() + ".jpg", ImageFormat.Jpeg);
+            imagen.Dispose();
 
             // Crear e insertar imagen
+            if (_spriteDorso != null) { Destroy(_spriteDorso.texture); Destroy(_spriteDorso); }
             Texture2D loadTexture = new Texture2D(4, 4);
 
             byte[] bytesArchivoDorso = File.ReadAllBytes(Application.persistentDataPath + "/" + currentFile.ToString().Trim() + ".jpg");
@@ -842,6 +853,7 @@ public class VisualizarOrden : MonoBehaviour, IClearMemory
             Sprite spriteImageDorso = Sprite.Create(loadTexture, new Rect(0, 0, loadTexture.width, loadTexture.height), new Vector2(0.5f, 0.5f));
 
             _imageDorso.sprite = spriteImageDorso;
+            _spriteDorso = spriteImageDorso;
         }
         else
         {

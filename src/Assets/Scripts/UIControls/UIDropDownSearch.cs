@@ -128,7 +128,9 @@ public class UIDropDownSearch : MonoBehaviour
 
         inputValue = WWW.EscapeURL(inputValue.Trim()).Replace("+", "%20");
 
-		_restAccess.POST(serviceURI + "/Search/" + inputValue, null, GotDataOk, GotDataError);
+        // Solo la respuesta del texto que sigue escrito llena la lista; una anterior que llega tarde se descarta
+        string texto = _inputField.text;
+		_restAccess.POST(serviceURI + "/Search/" + inputValue, null, results => { if (_inputField.text == texto) GotDataOk(results); }, GotDataError);
 
 
     }
@@ -199,6 +201,7 @@ public class UIDropDownSearch : MonoBehaviour
         _notupdate = true;
 
         _inputField.text = _dropDownListResult.opciones[index].descripcion;
+        _notupdate = false;
         _selectedId = _dropDownListResult.opciones[index].id;
         _selectedDescription = _dropDownListResult.opciones[index].descripcion;
 

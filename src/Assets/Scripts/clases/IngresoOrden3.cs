@@ -131,7 +131,7 @@ public class IngresoOrden3 : MonoBehaviour, IClearMemory
         int index = -1;
         for (int i = 0; i < _ordenResult.ordenDetail.Count; i++)
         {
-            if (!lista.Contains(_ordenResult.ordenDetail[i].prestacion.codigoPrestacion))
+            if (!lista.Contains(_ordenResult.ordenDetail[i].prestacion.codigoPrestacion) && lista.Count < 9)
             {
                 lista.Add(_ordenResult.ordenDetail[i].prestacion.codigoPrestacion);
                 index++;
@@ -142,7 +142,7 @@ public class IngresoOrden3 : MonoBehaviour, IClearMemory
             totalCantidad += _ordenResult.ordenDetail[i].cantidad;
             totalArancel += _ordenResult.ordenDetail[i].arancel;
 
-            if (dic.Count > 9)
+            if (lista.Count > 9)
             {
                 break;
             }
@@ -253,6 +253,7 @@ public class IngresoOrden3 : MonoBehaviour, IClearMemory
         }
         catch (Exception ex)
         {
+            _printed = false;
             UnityEngine.Debug.Log(ex);
         } 
     }

@@ -13,6 +13,7 @@ public class TabHandler : MonoBehaviour {
     public void setFocus(GameObject controlToFocus)
     {
         _currentControl = controlToFocus;
+        _eventSystem.SetSelectedGameObject(controlToFocus);
     }
 
     public void Start()
